@@ -1,0 +1,8 @@
+namespace AldeVia.Models.Settings
+{
+    public class SmartCardSettings
+    {
+        public int Pin { get; set; }
+        public string ServiceURL { get; set; }
+    }
+}

@@ -1,0 +1,181 @@
+using Microsoft.Extensions.Caching.Memory;
+using Microsoft.Extensions.Logging;
+using AldeVia.Models.EF;
+using AldeVia.Models.Helpers;
+using AldeVia.Models.Response;
+using AldeVia.SecureElement;
+using AldeVia.SecureElement.Models;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
+using CacheKey = AldeVia.Models.EF.CacheKey;
+
+namespace AldeVia.Services
+{
+    using SecureElement = AldeVia.Models.EF.SecureElement;
+
+    public class SecureElementService
+    {
+        private readonly ILogger _logger;
+        private readonly SqliteDbContext _context;
+        private readonly SEExportCertificateService _secureElementExportCertificateService;
+        private readonly IMemoryCache _memoryCacheService;
+        private readonly PinService _pinService;
+        private readonly SEVerifyCardService _secureElementVerifyCardService;
+
+        private readonly CacheKey _cacheKey = CacheKey.SecureElement;
+
+        public SecureElementService(ILogger<SecureElementService> logger, IMemoryCache memoryCacheService, SEExportCertificateService secureElementExportCertificateService, SEVerifyCardService secureElementVerifyCardService, PinService pinService, SqliteDbContext context)
+        {
+            _logger = logger;
+            _context = context;
+            _memoryCacheService = memoryCacheService;
+            _secureElementExportCertificateService = secureElementExportCertificateService;
+            _pinService = pinService;
+            _secureElementVerifyCardService = secureElementVerifyCardService;
+        }
+
+        internal async Task<SecureElement> Get(string uid)
+        {
+            if (!_memoryCacheService.TryGetValue(_cacheKey, out SecureElement secureElement))
+            {
+                secureElement = _context.SecureElements.Where(x => string.Compare(x.Uid, uid) == 0).SingleOrDefault();
+
+                if (secureElement is null)
+                {
+                    var serviceResponse = await _secureElementExportCertificateService.GetCertificateData();
+                    if (serviceResponse.Success)
+                    {
+                        secureElement = new SecureElement
+                        {
+                            Uid = uid,
+                            InitializedInt = 0,
+                            TaxCoreApi = serviceResponse.Data.ApiUrl
+                        };
+                        _context.SecureElements.Add(secureElement);
+                        _context.SaveChanges();
+                        
+                        _memoryCacheService.Set(_cacheKey, secureElement);
+                    }
+                }
+            }
+
+            return secureElement;
+        }
+
+        public async Task<ServiceResponse<EnvironmentParameters>> GetEnvironmentParameters()
+        {
+            var response = new ServiceResponse<EnvironmentParameters>();
+            try
+            {
+                var errors = await GetCurrentErrors();
+                if (errors.Any())
+                {
+                    response.AddError(errors);
+                }
+
+                string uid = null;
+                if (response.Success)
+                {
+                    var x = await _secureElementExportCertificateService.GetCertificateData();
+                    if (!x.Success)
+                    {
+                        response.AddError(x.Error);
+                    }
+                    else
+                    {
+                        uid = x.Data.UID;
+                    }
+                }
+
+                if (response.Success)
+                {
+                    var s = await Get(uid);
+
+                    if (s.TaxCoreConfiguration.HasValue())
+                    {
+                        response.Data = Newtonsoft.Json.JsonConvert.DeserializeObject<EnvironmentParameters>(s.TaxCoreConfiguration);
+                    }
+                }
+            }
+            catch (Exception ex)
+            {
+                _logger.LogError(ex, "Unable to deserialize environment parameters");
+                response.AddError(ManufacturerStatusCode.ApplicationError, "");
+            }
+
+            return response;
+        }
+
+        public async Task<List<string>> GetCurrentErrors()
+        {
+            var gsc = new List<StatusCode>();
+            var mssc = new List<ManufacturerStatusCode>();
+            await GetCurrentErrors(gsc, mssc);
+
+            var s = new List<string>();
+            s.AddRange(gsc.Select(x => x.ToStingCode()));
+            s.AddRange(mssc.Select(x => x.ToStingCode()));
+
+            return s;
+        }
+
+        internal async Task GetCurrentErrors(List<StatusCode> gsc, List<ManufacturerStatusCode> mssc)
+        {
+            var meesageType = await GetMessageType();
+            switch (meesageType)
+            {
+                case MessageType.SeNotInit:
+                    gsc.Add(StatusCode.OperationFailedPerformDataSync);
+                    break;
+                case MessageType.PACertificateMsg:
+                    mssc.Add(ManufacturerStatusCode.SeMustBeReregistered);
+                    break;
+                case MessageType.SeLocked:
+                    gsc.Add(StatusCode.TaxCoreLocked);
+                    break;
+
+                case MessageType.SePinExpired:
+                    mssc.Add(ManufacturerStatusCode.SePinExpired);
+                    break;
+
+                case MessageType.SePinRequired:
+                    gsc.Add(StatusCode.SePinRequired);
+                    break;
+                default:
+                    if (_pinService.IsPinRequired(out _))
+                    {
+                        gsc.Add(StatusCode.SePinRequired);
+                    }
+                    break;
+            }
+        }
+
+        public async Task<MessageType> GetMessageType()
+        {
+            var response = await _secureElementVerifyCardService.Verify();
+            if (response.MessageType == MessageType.SePinRequired)
+            {
+                if (!_pinService.IsPinRequired(out _))
+                {
+                    var csr = await _secureElementExportCertificateService.GetCertificateData();
+                    if (csr.Success)
+                    {
+                        var initialized = await Get(csr.Data.UID);
+                        if (initialized.Initialized)
+                        {
+                            return MessageType.Ok;
+                        }
+                        else
+                        {
+                            return MessageType.SeNotInit;
+                        }
+                    }
+                }
+            }
+
+            return response.MessageType;
+        }
+    }
+}
