@@ -27,7 +27,7 @@ namespace AldeVia.SecureElement
                     var responseApdu = await RunApdu(GetAmountStatus());
                     if (responseApdu.SW1 != 0x90)
                     {
-                        response.AddError(AldeVia.Models.Response.StatusCode.SignerNotAvailable, "Error getting amount");
+                        response.AddError(AldeVia.Models.Response.StatusCode.UnsuccessfulCommunicationWithSecurityElement, "Error getting amount");
                     }
                     else
                     {
@@ -50,7 +50,7 @@ namespace AldeVia.SecureElement
                 var message = "Unable to get amount from SE";
                 _logger.LogError(ex, message);
 
-                response.AddError(AldeVia.Models.Response.StatusCode.SignerNotAvailable, message);
+                response.AddError(AldeVia.Models.Response.StatusCode.UnsuccessfulCommunicationWithSecurityElement, message);
             }
 
             return response;

@@ -26,7 +26,7 @@ namespace AldeVia.SecureElement
                     var responseApdu = await RunApdu(GetApiVersion());
                     if (responseApdu.SW1 != 0x90)
                     {
-                        response.AddError(AldeVia.Models.Response.StatusCode.SignerNotAvailable, "Error getting api version");
+                        response.AddError(AldeVia.Models.Response.StatusCode.UnsuccessfulCommunicationWithSecurityElement, "Error getting api version");
                     }
                     else
                     {
@@ -45,7 +45,7 @@ namespace AldeVia.SecureElement
                 var message = "Unable to get api version SE";
                 _logger.LogError(ex, message);
 
-                response.AddError(AldeVia.Models.Response.StatusCode.SignerNotAvailable, message);
+                response.AddError(AldeVia.Models.Response.StatusCode.UnsuccessfulCommunicationWithSecurityElement, message);
             }
 
             return response;

@@ -29,7 +29,7 @@ namespace AldeVia.SecureElement
                     var responseApdu = await RunApdu(StartAuditCommand());
                     if (responseApdu.SW1 != 0x90)
                     {
-                        response.AddError(AldeVia.Models.Response.StatusCode.SignerNotAvailable, "Error start audit on SE");
+                        response.AddError(AldeVia.Models.Response.StatusCode.UnsuccessfulCommunicationWithSecurityElement, "Error start audit on SE");
                     }
                     else
                     {
@@ -56,7 +56,7 @@ namespace AldeVia.SecureElement
                 var message = "Unable to start audit on SE";
                 _logger.LogError(ex, message);
 
-                response.AddError(AldeVia.Models.Response.StatusCode.SignerNotAvailable, message);
+                response.AddError(AldeVia.Models.Response.StatusCode.UnsuccessfulCommunicationWithSecurityElement, message);
             }
 
             return response;
@@ -74,7 +74,7 @@ namespace AldeVia.SecureElement
                     var responseApdu = await RunApdu(StartAuditCommand());
                     if (responseApdu.SW1 != 0x90)
                     {
-                        response.AddError(AldeVia.Models.Response.StatusCode.SignerNotAvailable, "Error start audit on SE");
+                        response.AddError(AldeVia.Models.Response.StatusCode.UnsuccessfulCommunicationWithSecurityElement, "Error start audit on SE");
                     }
                     else
                     {
@@ -91,7 +91,7 @@ namespace AldeVia.SecureElement
                 var message = "Unable to start audit on SE";
                 _logger.LogError(ex, message);
 
-                response.AddError(AldeVia.Models.Response.StatusCode.SignerNotAvailable, message);
+                response.AddError(AldeVia.Models.Response.StatusCode.UnsuccessfulCommunicationWithSecurityElement, message);
             }
 
             return response;
@@ -109,7 +109,7 @@ namespace AldeVia.SecureElement
                     var responseApdu = await RunApdu(EndAuditCommand(payload));
                     if (responseApdu.SW1 != 0x90)
                     {
-                        response.AddError(AldeVia.Models.Response.StatusCode.SignerNotAvailable, "Error end audit on SE");
+                        response.AddError(AldeVia.Models.Response.StatusCode.UnsuccessfulCommunicationWithSecurityElement, "Error end audit on SE");
                     }
                     else
                     {
@@ -126,7 +126,7 @@ namespace AldeVia.SecureElement
                 var message = "Unable to end audit on SE";
                 _logger.LogError(ex, message);
 
-                response.AddError(AldeVia.Models.Response.StatusCode.SignerNotAvailable, message);
+                response.AddError(AldeVia.Models.Response.StatusCode.UnsuccessfulCommunicationWithSecurityElement, message);
             }
 
             return response;

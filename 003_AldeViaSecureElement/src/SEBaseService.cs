@@ -178,6 +178,14 @@ namespace AldeVia.SecureElement
             };
         }
 
+        protected AldeVia.Models.Response.StatusCode GetPinStatus(Response response)
+        {
+            if (response.SW1 == 0x90) return AldeVia.Models.Response.StatusCode.PinIsCorrect;
+            if (response.SW1 == 0x63) return AldeVia.Models.Response.StatusCode.PinIsIncorrect;
+            if (response.SW1 == 0x69 && response.SW2 == 0x83) return AldeVia.Models.Response.StatusCode.CardIsLocked;
+            return AldeVia.Models.Response.StatusCode.UnsuccessfulCommunicationWithSecurityElement;
+        }
+
         protected async Task<Response> RunApdu(CommandApdu command)
         {
             await _semaphoreApdu.WaitAsync();

@@ -16,7 +16,7 @@ namespace AldeVia.SecureElement
 {
     public class SEExportCertificateService : SEBaseService
     {
-        private const CacheKey _cacheKeyCertificate = CacheKey.Certificate;
+        private const CacheKey _cacheKeyCertificate = CacheKey.CertificateData;
         private const CacheKey _cacheKeyX509Cetificate = CacheKey.X509Certificate;
 
         private readonly IMemoryCache _memoryCacheService;
@@ -104,7 +104,7 @@ namespace AldeVia.SecureElement
                 {
                     var message = "Error getting certificate data from SE";
                     _logger.LogError(ex, message);
-                    response.AddError(AldeVia.Models.Response.StatusCode.SignerNotAvailable, message);
+                    response.AddError(AldeVia.Models.Response.StatusCode.UnsuccessfulCommunicationWithSecurityElement, message);
                 }
             }
 
@@ -142,7 +142,7 @@ namespace AldeVia.SecureElement
                         var responseApdu = await RunApdu(ExportCertificate());
                         if (responseApdu.SW1 != 0x90)
                         {
-                            response.AddError(AldeVia.Models.Response.StatusCode.SignerNotAvailable, "Error exporting smart card data");
+                            response.AddError(AldeVia.Models.Response.StatusCode.UnsuccessfulCommunicationWithSecurityElement, "Error exporting smart card data");
                         }
                         else
                         {
@@ -163,7 +163,7 @@ namespace AldeVia.SecureElement
                     var message = "Unable to get export from smart card";
                     _logger.LogError(ex, message);
 
-                    response.AddError(AldeVia.Models.Response.StatusCode.SignerNotAvailable, message);
+                    response.AddError(AldeVia.Models.Response.StatusCode.UnsuccessfulCommunicationWithSecurityElement, message);
                 }
             }
 

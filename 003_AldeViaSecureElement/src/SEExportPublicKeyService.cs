@@ -25,7 +25,7 @@ namespace AldeVia.SecureElement
                     var responseApdu = await RunApdu(ExportPublicKeyCommand());
                     if (responseApdu.SW1 != 0x90)
                     {
-                        response.AddError(AldeVia.Models.Response.StatusCode.SignerNotAvailable, "Error exporting public key from SE");
+                        response.AddError(AldeVia.Models.Response.StatusCode.UnsuccessfulCommunicationWithSecurityElement, "Error exporting public key from SE");
                     }
                     else
                     {
@@ -42,7 +42,7 @@ namespace AldeVia.SecureElement
                 var message = "Unable to export public key from SE";
                 _logger.LogError(ex, message);
 
-                response.AddError(AldeVia.Models.Response.StatusCode.SignerNotAvailable, message);
+                response.AddError(AldeVia.Models.Response.StatusCode.UnsuccessfulCommunicationWithSecurityElement, message);
             }
 
             return response;

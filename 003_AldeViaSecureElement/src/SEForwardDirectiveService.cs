@@ -26,7 +26,7 @@ namespace AldeVia.SecureElement
                     var responseApdu = await RunApdu(ForwardCommand(base64Command));
                     if (responseApdu.SW1 != 0x90)
                     {
-                        response.AddError(AldeVia.Models.Response.StatusCode.SignerNotAvailable, "Error forwarding command to SE");
+                        response.AddError(AldeVia.Models.Response.StatusCode.UnsuccessfulCommunicationWithSecurityElement, "Error forwarding command to SE");
                     }
                     else
                     {
@@ -43,7 +43,7 @@ namespace AldeVia.SecureElement
                 var message = "Unable to forward command to smart SE";
                 _logger.LogError(ex, message);
 
-                response.AddError(AldeVia.Models.Response.StatusCode.SignerNotAvailable, message);
+                response.AddError(AldeVia.Models.Response.StatusCode.UnsuccessfulCommunicationWithSecurityElement, message);
             }
 
             return response;

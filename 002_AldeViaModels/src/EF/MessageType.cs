@@ -19,6 +19,10 @@ namespace AldeVia.Models.EF
         AuditCompleted = 12,
 
         ApplicationUpdateAvailable = 13,
-        InitializationFailed = 14
+        InitializationFailed = 14,
+
+        Unknown = 15,
+        Error = 16,
+        SePinExpired = 17
     }
 }

@@ -130,25 +130,25 @@ namespace AldeVia.Models.Helpers
 
             if (!value.HasValue())
             {
-                errorContainer.AddError(StatusCode.FieldRequired, filedName);
+                errorContainer.AddError(StatusCode.FieldIsRequired, filedName);
                 return;
             }
 
             if (!value.IsValidDecimal())
             {
-                errorContainer.AddError(StatusCode.InvalidFieldValue, filedName);
+                errorContainer.AddError(StatusCode.FieldHasInvalidValue, filedName);
                 return;
             }
 
             if (parts.First().Length > precision || (parts.Length > 1 && parts[1].Length > scale))
             {
-                errorContainer.AddError(StatusCode.InvalidFieldValue, filedName);
+                errorContainer.AddError(StatusCode.FieldHasInvalidValue, filedName);
                 return;
             }
 
             if (value.ToDecimal(scale) < minValue || value.ToDecimal(scale) > maxValue)
             {
-                errorContainer.AddError(StatusCode.FieldOutOfRange, filedName);
+                errorContainer.AddError(StatusCode.FieldHasNotAllowedValue, filedName);
             }
         }
 
@@ -156,12 +156,12 @@ namespace AldeVia.Models.Helpers
         {
             if (isMandatory && !value.HasValue())
             {
-                errorContainer.AddError(StatusCode.FieldRequired, filedName);
+                errorContainer.AddError(StatusCode.FieldIsRequired, filedName);
             }
 
             if (value.HasValue() && !value.IsValidDateTime())
             {
-                errorContainer.AddError(StatusCode.InvalidFieldValue, filedName);
+                errorContainer.AddError(StatusCode.FieldHasInvalidValue, filedName);
             }
         }
 
@@ -169,24 +169,24 @@ namespace AldeVia.Models.Helpers
         {
             if (isMandatory && value == null)
             {
-                errorContainer.AddError(StatusCode.FieldRequired, filedName);
+                errorContainer.AddError(StatusCode.FieldIsRequired, filedName);
             }
             else if (value == "" && minLength != 0)
             {
-                errorContainer.AddError(StatusCode.InvalidFieldValue, filedName);
+                errorContainer.AddError(StatusCode.FieldHasInvalidValue, filedName);
             }
             else if (value != null && value.Length < minLength)
             {
-                errorContainer.AddError(StatusCode.FieldValueTooShort, filedName);
+                errorContainer.AddError(StatusCode.FieldHasTooShortLength, filedName);
             }
             else if (value != null && value.Length > maxLength)
             {
-                errorContainer.AddError(StatusCode.FieldValueTooLong, filedName);
+                errorContainer.AddError(StatusCode.FieldHasTooLongLength, filedName);
             }
 
             if (value != null && validValues != null && validValues.Any() && !validValues.Contains(value))
             {
-                errorContainer.AddError(StatusCode.InvalidFieldValue, filedName);
+                errorContainer.AddError(StatusCode.FieldHasInvalidValue, filedName);
             }
         }
 
@@ -195,13 +195,13 @@ namespace AldeVia.Models.Helpers
         {
             if (!value.HasValue())
             {
-                errorContainer.AddError(StatusCode.FieldRequired, filedName);
+                errorContainer.AddError(StatusCode.FieldIsRequired, filedName);
                 return;
             }
 
             if (!value.IsValidEnum<TEnum>())
             {
-                errorContainer.AddError(StatusCode.InvalidFieldValue, filedName);
+                errorContainer.AddError(StatusCode.FieldHasInvalidValue, filedName);
             }
         }
 
@@ -209,13 +209,13 @@ namespace AldeVia.Models.Helpers
         {
             if (value == null)
             {
-                errorContainer.AddError(StatusCode.FieldRequired, filedName);
+                errorContainer.AddError(StatusCode.FieldIsRequired, filedName);
                 return;
             }
 
             if (value.Count() == 0)
             {
-                errorContainer.AddError(StatusCode.ListTooShort, filedName);
+                errorContainer.AddError(StatusCode.ListHasNotEnoughItems, filedName);
             }
         }
 

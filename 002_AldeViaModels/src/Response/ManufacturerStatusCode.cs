@@ -9,6 +9,7 @@ namespace AldeVia.Models.Response
         RequestWasAlreadyProcessed = 5004,
         NoReaderFound = 5005,
         CardIsInvalid = 5006,
+        SePinExpired = 5007,
 
         ServerError = 5100,
     }
