@@ -44,7 +44,7 @@ namespace AldeVia.Services
                 {
                     using var scope = _scopeFactory.CreateScope();
                     var applicationSettingsService = scope.ServiceProvider.GetRequiredService<ApplicationSettingsService>();
-                    var updateUrl = applicationSettingsService.Get<string>(ApplicationSettingsType.Settings_UpdateServerUrl);
+                    var updateUrl = applicationSettingsService.Get<string>(ApplicationSettingsType.ESDC_UpdateURL);
 
                     var seExportCertificateService = scope.ServiceProvider.GetRequiredService<SEExportCertificateService>();
                     var certificateResponse = await seExportCertificateService.GetCertificateData();
@@ -65,7 +65,7 @@ namespace AldeVia.Services
 
                             await SaveUpdateInfo(updateResponse, updateUrl);
                             var hub = scope.ServiceProvider.GetRequiredService<IHubContext<MessageHub, IMessageClient>>();
-                            await hub.Clients.All.ReceiveMessage(MessageType.UpdatePackageReady, null);
+                            await hub.Clients.All.ReceiveMessage(MessageType.ApplicationUpdateAvailable, null);
                         }
                     }
 

@@ -101,7 +101,7 @@ namespace AldeVia.Services
             using var scope = _scopeFactory.CreateScope();
             var pinService = scope.ServiceProvider.GetRequiredService<PinService>();
             pinService.SetPin(default);
-            await SendStatusChangedHubMessage(scope, MessageType.CardRemoved);
+            await SendStatusChangedHubMessage(scope, MessageType.NoCardFound);
         }
 
         private async void monitorException(object sender, PCSCException exception)

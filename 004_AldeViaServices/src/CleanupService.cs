@@ -31,9 +31,9 @@ namespace AldeVia.Services
                 using var scope = _scopeFactory.CreateScope();
                 var db = scope.ServiceProvider.GetRequiredService<SqliteDbContext>();
                 var applicationSettingsService = scope.ServiceProvider.GetRequiredService<ApplicationSettingsService>();
-                var cleanupRequestsDays = applicationSettingsService.Get<int>(ApplicationSettingsType.Settings_KeepRequestsForDays);
+                var cleanupRequestsDays = applicationSettingsService.Get<int>(ApplicationSettingsType.Cleanup_DeleteRequestOlderThanDays);
                 var targetTime = DateTime.Now.AddDays(-cleanupRequestsDays).ToIso8601();
-                var query = $"DELETE FROM InvoiceRequest WHERE TimeCreated < {{0}} AND Id NOT IN(SELECT Id FROM AuditPackage WHERE Status <> {(int)AuditPackageStatus.Downloaded});";
+                var query = $"DELETE FROM InvoiceRequest WHERE TimeCreated < {{0}} AND Id NOT IN(SELECT Id FROM AuditPackage WHERE Status <> {(int)AuditStatus.Finished});";
                 db.Database.ExecuteSqlRaw(query, targetTime);
                 await db.SaveChangesAsync();
 

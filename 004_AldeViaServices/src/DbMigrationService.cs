@@ -20,12 +20,12 @@ namespace AldeVia.Services
 
         public void PerformUpdate()
         {
-            var dbScriptIndex = _context.ApplicationSettings.Where(x => x.Id == ApplicationSettingsType.DB_LastScript).SingleOrDefault();
+            var dbScriptIndex = _context.ApplicationSettings.Where(x => x.Id == ApplicationSettingsType.DB_LastScriptIndex).SingleOrDefault();
             if (dbScriptIndex == null)
             {
                 dbScriptIndex = new ApplicationSettings
                 {
-                    Id = ApplicationSettingsType.DB_LastScript,
+                    Id = ApplicationSettingsType.DB_LastScriptIndex,
                     Name = "DB - Last script index",
                     Value = "-1",
                 };

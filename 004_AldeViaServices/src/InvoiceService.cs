@@ -125,22 +125,22 @@ public class InvoiceService
         // Check SE Init
         if (response.Success && !_secureElement.Initialized)
         {
-          response.SetGlobalError(Translate(TranslationKey.SeInitErrorMessage));
-          response.AddError(StatusCode.InvoiceAuthorizationFailed, "");
+          response.SetGlobalError(Translate(TranslationKey.ErrorNotInitialized));
+          response.AddError(StatusCode.LPFRNotConfigured, "");
         }
 
         // Check PIN etc.
         if (response.Success && _pinService.IsPinRequired(out _pin))
         {
-          response.SetGlobalError(Translate(TranslationKey.PinErrorMessage));
-          response.AddError(StatusCode.RequestProcessingFailed, "");
+          response.SetGlobalError(Translate(TranslationKey.ErrorPinIsRequired));
+          response.AddError(StatusCode.YouMustEnterPin, "");
         }
 
         // Check if the license is valid
         if (response.Success && !await _licenseService.IsLicenseValid())
         {
-          response.SetGlobalError(Translate(TranslationKey.LicenseErrorMessage));
-          response.AddError(ManufacturerStatusCode.LicenseInvalid, "");
+          response.SetGlobalError(Translate(TranslationKey.ErrorLicenseExpired));
+          response.AddError(ManufacturerStatusCode.LicenseExpired, "");
         }
 
         // Validate invoice request fields
@@ -157,8 +157,8 @@ public class InvoiceService
 
         if (response.Success && _certificateData.ExpirationDate < DateTime.UtcNow)
         {
-          response.AddError(ManufacturerStatusCode.InternalSystemError, "");
-          response.SetGlobalError(Translate(TranslationKey.CertificateExpired));
+          response.AddError(ManufacturerStatusCode.CertificateExpired, "");
+          response.SetGlobalError(Translate(TranslationKey.ErrorCertificateExpired));
         }
 
         // convert the invoice request into an invoice request EF
@@ -234,8 +234,8 @@ public class InvoiceService
         _emailSenderService.SendEmail(msg);
       }
 
-      response.AddError(ManufacturerStatusCode.InvoiceSigningFailed, "");
-      response.SetGlobalError(Translate(TranslationKey.GenericErrorMessage));
+      response.AddError(ManufacturerStatusCode.ServerError, "");
+      response.SetGlobalError(Translate(TranslationKey.ErrorUnhandled));
     }
     finally
     {
@@ -287,8 +287,8 @@ public class InvoiceService
       var msg = $"v2023.09.18.0. Unable to audit invoice: {invoiceRequestDTO}, error: {ex}";
       _logger.LogError(msg);
       _emailSenderService.SendEmail(msg);
-      response.AddError(ManufacturerStatusCode.InvoiceSigningFailed, "");
-      response.SetGlobalError(Translate(TranslationKey.GenericErrorMessage));
+      response.AddError(ManufacturerStatusCode.ServerError, "");
+      response.SetGlobalError(Translate(TranslationKey.ErrorUnhandled));
     }
 
     return response;
@@ -319,19 +319,19 @@ public class InvoiceService
     string result = string.Empty;
     switch (invoiceType)
     {
-      case InvoiceType.Sales:
+      case InvoiceType.Normal:
         result += "П";
         break;
 
-      case InvoiceType.Reserved:
+      case InvoiceType.Proforma:
         result += "Р";
         break;
 
-      case InvoiceType.Credit:
+      case InvoiceType.Copy:
         result += "К";
         break;
 
-      case InvoiceType.Debit:
+      case InvoiceType.Training:
         result += "О";
         break;
 
@@ -385,22 +385,22 @@ public class InvoiceService
     // Check SE Init
     if (response.Success && !_secureElement.Initialized)
     {
-      response.SetGlobalError(Translate(TranslationKey.SeInitErrorMessage));
-      response.AddError(StatusCode.InvoiceAuthorizationFailed, "");
+      response.SetGlobalError(Translate(TranslationKey.ErrorNotInitialized));
+      response.AddError(StatusCode.LPFRNotConfigured, "");
     }
 
     // Check PIN etc.
     if (response.Success && _pinService.IsPinRequired(out _pin))
     {
-      response.SetGlobalError(Translate(TranslationKey.PinErrorMessage));
-      response.AddError(StatusCode.RequestProcessingFailed, "");
+      response.SetGlobalError(Translate(TranslationKey.ErrorPinIsRequired));
+      response.AddError(StatusCode.YouMustEnterPin, "");
     }
 
     // Check if the license is valid
     if (response.Success && !await _licenseService.IsLicenseValid())
     {
-      response.SetGlobalError(Translate(TranslationKey.LicenseErrorMessage));
-      response.AddError(ManufacturerStatusCode.LicenseInvalid, "");
+      response.SetGlobalError(Translate(TranslationKey.ErrorLicenseExpired));
+      response.AddError(ManufacturerStatusCode.LicenseExpired, "");
     }
 
     if (response.Success)
@@ -449,7 +449,7 @@ public class InvoiceService
     _invoiceResponse.Mrc = $"41-0001-{_applicationSettingsService.GetDeviceSerialNumber()}";
 
     var dateTimeForTaxGroup = DateTime.Now;
-    if (_invoiceRequest.InvoiceType == InvoiceType.Credit || _invoiceRequest.TransactionType == TransactionType.Refund)
+    if (_invoiceRequest.InvoiceType == InvoiceType.Copy || _invoiceRequest.TransactionType == TransactionType.Refund)
     {
       if (_invoiceRequest.ReferentDocumentDT != null)
       {
@@ -663,6 +663,19 @@ public class InvoiceService
 
       if (response.Success)
       {
+        var getCertificateResponse = await _exportCertificateService.GetCertificateData();
+        if (getCertificateResponse.Success)
+        {
+          _secureElement = await _secureElementService.Get(getCertificateResponse.Data.UID);
+        }
+        else
+        {
+          response.AddError(getCertificateResponse.Error);
+        }
+      }
+
+      if (response.Success)
+      {
         List<InvoiceRequest> invoiceRequests = await _context.InvoiceRequests
                                                              .Include(x => x.Items)
                                                              .ThenInclude(x => x.ItemLabels)
@@ -689,7 +702,7 @@ public class InvoiceService
     }
     catch (Exception ex)
     {
-      response.AddError(StatusCode.AuditPackageSubmissionFailed, "");
+      response.AddError(StatusCode.IndeterminateWarning, "");
       response.SetGlobalError($"Error: {ex}");
     }
 
@@ -707,7 +720,8 @@ public class InvoiceService
     _auditPackage = new AuditPackage
     {
             InvoiceRequest = _invoiceRequest,
-            AuditStatus = AuditStatus.Local,
+            AuditStatus = AuditStatus.NotStarted,
+            Status = (int)AuditStatus.NotStarted,
             SecureElementId = _secureElement.Id,
     };
 
@@ -810,7 +824,7 @@ public class InvoiceService
       {
         var auditPackages = await _context.AuditPackages
                                           .AsNoTracking()
-                                          .Where(x => x.AuditStatus != AuditStatus.Completed &&
+                                          .Where(x => x.AuditStatus != AuditStatus.Finished &&
                                                       x.Name.StartsWith(localAuditResponse.Uid))
                                           .ToListAsync();
 
@@ -828,7 +842,7 @@ public class InvoiceService
     }
     catch (Exception ex)
     {
-      response.AddError(StatusCode.AuditPackageSubmissionFailed, "");
+      response.AddError(StatusCode.IndeterminateWarning, "");
       response.SetGlobalError($"Error: {ex}");
     }
 
@@ -867,14 +881,14 @@ public class InvoiceService
         _column3TotalWidth = 21;
       }
 
-      var isFiscal = _invoiceRequest.InvoiceType == InvoiceType.Sales ||
+      var isFiscal = _invoiceRequest.InvoiceType == InvoiceType.Normal ||
                      _invoiceRequest.InvoiceType == InvoiceType.Advance;
 
       //HEADER
       AppendJournalLine(builder,
                         (" " + Translate(isFiscal
-                                                 ? TranslationKey.FISCAL_JOURNAL_HEADER_KEY
-                                                 : TranslationKey.NON_FISCAL_JOURNAL_HEADER_KEY) + " ").ToUpper(),
+                                                 ? TranslationKey.FiscalReceiptStart
+                                                 : TranslationKey.ThisIsNotFiscalReceipt) + " ").ToUpper(),
                         alignCenter: true, '=');
 
       // LEFT COLUMN
@@ -886,43 +900,43 @@ public class InvoiceService
 
       AppendJournalLine(builder, '-');
 
-      AppendJournalLine(builder, $"{Translate(TranslationKey.JOURNAL_CASHIER_KEY)}:", _invoiceRequest.Cashier);
+      AppendJournalLine(builder, $"{Translate(TranslationKey.Cashier)}:", _invoiceRequest.Cashier);
 
       if (_invoiceRequest.BuyerId.HasValue())
       {
-        AppendJournalLine(builder, $"{Translate(TranslationKey.JOURNAL_BUYER_KEY)}:", _invoiceRequest.BuyerId);
+        AppendJournalLine(builder, $"{Translate(TranslationKey.BuyerId)}:", _invoiceRequest.BuyerId);
       }
 
       if (_invoiceRequest.BuyerCostCenterId.HasValue())
       {
         AppendJournalLine(builder,
-                          $"{Translate(TranslationKey.JOURNAL_COST_CENTER_KEY)}:",
+                          $"{Translate(TranslationKey.BuyerCostCenter)}:",
                           _invoiceRequest.BuyerCostCenterId);
       }
 
       if (_invoiceRequest.InvoiceNumber.HasValue())
       {
-        AppendJournalLine(builder, $"{Translate(TranslationKey.JOURNAL_INVOICE_NUMBER_KEY)}:", _invoiceRequest.InvoiceNumber);
+        AppendJournalLine(builder, $"{Translate(TranslationKey.PosNumber)}:", _invoiceRequest.InvoiceNumber);
       }
 
       if (_invoiceRequest.DateAndTimeOfIssue != null)
       {
-        AppendJournalLine(builder, $"{Translate(TranslationKey.JOURNAL_ISSUE_DATE_KEY)}:",  _invoiceRequest.DateAndTimeOfIssue.Value.ToPrintTime());
+        AppendJournalLine(builder, $"{Translate(TranslationKey.PosTime)}:",  _invoiceRequest.DateAndTimeOfIssue.Value.ToPrintTime());
       }
 
-      if (_invoiceRequest.InvoiceType == InvoiceType.Credit || _invoiceRequest.TransactionType == TransactionType.Refund)
+      if (_invoiceRequest.InvoiceType == InvoiceType.Copy || _invoiceRequest.TransactionType == TransactionType.Refund)
       {
         if (_invoiceRequest.ReferentDocumentNumber.HasValue())
         {
           AppendJournalLine(builder,
-                            $"{Translate(TranslationKey.JOURNAL_REFERRING_DOCUMENT_NUMBER_KEY)}:",
+                            $"{Translate(TranslationKey.ReferentDocumentNumber)}:",
                             _invoiceRequest.ReferentDocumentNumber);
         }
 
         if (_invoiceRequest.ReferentDocumentDT != null)
         {
           AppendJournalLine(builder,
-                            $"{Translate(TranslationKey.JOURNAL_REFERRING_DOCUMENT_DATE_KEY)}:",
+                            $"{Translate(TranslationKey.ReferentDocumentDateTime)}:",
                             _invoiceRequest.ReferentDocumentDT.Value.ToPrintTime());
         }
       }
@@ -931,14 +945,14 @@ public class InvoiceService
                         $"{_translationService.Get(_invoiceRequest.InvoiceType)} {_translationService.Get(_invoiceRequest.TransactionType)}"
                                 .ToUpper(), alignCenter: true, '-');
 
-      AppendJournalLine(builder, Translate(TranslationKey.JOURNAL_ITEM_LIST_HEADER_KEY) ?? "");
+      AppendJournalLine(builder, Translate(TranslationKey.Items) ?? "");
 
       AppendJournalLine(builder, '=');
 
-      var itemLabelText = Translate(TranslationKey.JOURNAL_ITEM_LABEL_KEY);
-      var itemQuantityText = Translate(TranslationKey.JOURNAL_ITEM_QUANTITY_KEY).PadLeft(_column2TotalWidth - itemLabelText.Length);
-      var itemPriceText = Translate(TranslationKey.JOURNAL_ITEM_UNIT_PRICE_KEY).PadLeft(_column3TotalWidth - itemLabelText.Length - itemQuantityText.Length);
-      var itemTotalText = Translate(TranslationKey.JOURNAL_ITEM_TOTAL_KEY).PadLeft(_journalLineWidth - itemLabelText.Length - itemQuantityText.Length - itemPriceText.Length);
+      var itemLabelText = Translate(TranslationKey.Name);
+      var itemQuantityText = Translate(TranslationKey.QuanityShort).PadLeft(_column2TotalWidth - itemLabelText.Length);
+      var itemPriceText = Translate(TranslationKey.Price).PadLeft(_column3TotalWidth - itemLabelText.Length - itemQuantityText.Length);
+      var itemTotalText = Translate(TranslationKey.Total).PadLeft(_journalLineWidth - itemLabelText.Length - itemQuantityText.Length - itemPriceText.Length);
 
       // LIST OF ITEMS
       AppendJournalLine(builder, itemLabelText + itemQuantityText + itemPriceText + itemTotalText);
@@ -957,7 +971,7 @@ public class InvoiceService
       AppendJournalLine(builder, '-');
 
       AppendJournalLine(builder,
-                        $"{Translate(_invoiceRequest.TransactionType == TransactionType.Sale ? TranslationKey.JOURNAL_TOTAL_SALE_AMOUNT_KEY : TranslationKey.JOURNAL_TOTAL_REFUND_AMOUNT_KEY)}:",
+                        $"{Translate(_invoiceRequest.TransactionType == TransactionType.Sale ? TranslationKey.TotalPurchase : TranslationKey.TotalRefund)}:",
                         _invoiceRequest.GetTotalAmount().ToPrice());
 
       foreach (var payment in _invoiceRequest.Payment)
@@ -969,15 +983,15 @@ public class InvoiceService
 
       if (!isFiscal)
       {
-        AppendJournalLine(builder, Translate(TranslationKey.NON_FISCAL_JOURNAL_HEADER_KEY).ToUpper(), alignCenter: true);
+        AppendJournalLine(builder, Translate(TranslationKey.ThisIsNotFiscalReceipt).ToUpper(), alignCenter: true);
 
         AppendJournalLine(builder, '=');
       }
 
-      var taxGroupText = Translate(TranslationKey.JOURNAL_TAX_RATE_NAME_KEY);
-      var taxRateText = Translate(TranslationKey.JOURNAL_TAX_RATE_PERCENTAGE_KEY).PadLeft(_column2TotalWidth - taxGroupText.Length);
-      var taxNameText = Translate(TranslationKey.JOURNAL_TAX_RATE_PERCENTAGE_DESCRIPTION_KEY).PadLeft(_column3TotalWidth - taxGroupText.Length - taxRateText.Length);
-      var taxAmountText = Translate(TranslationKey.JOURNAL_TAX_RATE_AMOUNT_KEY).PadLeft(_journalLineWidth - taxGroupText.Length - taxRateText.Length - taxNameText.Length);
+      var taxGroupText = Translate(TranslationKey.Label);
+      var taxRateText = Translate(TranslationKey.Title).PadLeft(_column2TotalWidth - taxGroupText.Length);
+      var taxNameText = Translate(TranslationKey.Rate).PadLeft(_column3TotalWidth - taxGroupText.Length - taxRateText.Length);
+      var taxAmountText = Translate(TranslationKey.Tax).PadLeft(_journalLineWidth - taxGroupText.Length - taxRateText.Length - taxNameText.Length);
 
       AppendJournalLine(builder, taxGroupText + taxRateText + taxNameText + taxAmountText);
 
@@ -986,7 +1000,7 @@ public class InvoiceService
         var taxLabel = taxItem.Label;
         var taxCategoryName = taxItem.CategoryName.PadLeft(_column2TotalWidth - taxLabel.Length);
         var taxSuffix = taxItem.CategoryType == 2
-                                ? Translate(TranslationKey.JOURNAL_TAX_RATE_SUFFIX_CURRENCY)
+                                ? Translate(TranslationKey.CurrencyCode)
                                 : "%";
         var taxRate = (taxItem.Rate.ToPrice() + taxSuffix).PadLeft(_column3TotalWidth - taxLabel.Length - taxCategoryName.Length);
         var taxAmount = taxItem.Amount.ToPrice().PadLeft(_journalLineWidth - taxLabel.Length - taxCategoryName.Length - taxRate.Length);
@@ -997,19 +1011,19 @@ public class InvoiceService
       AppendJournalLine(builder, '-');
 
       AppendJournalLine(builder,
-                        $"{Translate(TranslationKey.JOURNAL_TOTAL_TAX_AMOUNTS_KEY)}:",
+                        $"{Translate(TranslationKey.TotalTaxAmount)}:",
                         _invoiceResponse.GetTotalTaxAmount().ToPrice());
 
       AppendJournalLine(builder, '=');
 
       AppendJournalLine(builder,
-                        $"{Translate(TranslationKey.JOURNAL_VERIFICATION_DT_KEY)}:",
+                        $"{Translate(TranslationKey.SdcDateTime)}:",
                         _invoiceResponse.SdcDateTime.ToPrintTime());
       AppendJournalLine(builder,
-                        $"{Translate(TranslationKey.JOURNAL_VERIFICATION_NUM_KEY)}:",
+                        $"{Translate(TranslationKey.SdcInvoiceNumber)}:",
                         _invoiceResponse.InvoiceNumber);
       AppendJournalLine(builder,
-                        $"{Translate(TranslationKey.JOURNAL_VERIFICATION_CNT_KEY)}:",
+                        $"{Translate(TranslationKey.InvoiceCounter)}:",
                         _invoiceResponse.InvoiceCounter);
 
       AppendJournalLine(builder, '=');
@@ -1017,8 +1031,8 @@ public class InvoiceService
       // FOOTER
       AppendJournalLine(builder,
                         (" " + Translate(isFiscal
-                                                 ? TranslationKey.FISCAL_JOURNAL_FOOTER_KEY
-                                                 : TranslationKey.NON_FISCAL_JOURNAL_HEADER_KEY) + " ").ToUpper(),
+                                                 ? TranslationKey.FiscalReceiptEnd
+                                                 : TranslationKey.ThisIsNotFiscalReceipt) + " ").ToUpper(),
                         alignCenter: true, '=');
 
       if (_nonFiscalText.HasValue())
@@ -1101,7 +1115,7 @@ public class InvoiceService
   {
     if (invoiceRequestDto is null)
     {
-      errorContainer.AddError(StatusCode.RequestValueMissing, "invoiceRequest");
+      errorContainer.AddError(StatusCode.FieldIsRequired, "invoiceRequest");
       errorContainer.SetGlobalError("Invalid invoice request payload");
       return;
     }
@@ -1122,7 +1136,7 @@ public class InvoiceService
       }
       else if (lastSign.SdcDateTime.ToLocalTime() > DateTime.Now)
       {
-        errorContainer.AddError(ManufacturerStatusCode.CertificateInvalid, "");
+        errorContainer.AddError(ManufacturerStatusCode.SdcTimeIsWrong, "");
       }
     }
 
@@ -1130,18 +1144,18 @@ public class InvoiceService
 
     if (invoiceRequestDto.Cashier is {Length: > 50})
     {
-      errorContainer.AddError(StatusCode.RequestValueValidationFailed, "cashier");
+      errorContainer.AddError(StatusCode.FieldHasInvalidLength, "cashier");
     }
 
     if (invoiceRequestDto.BuyerId == null && invoiceRequestDto.BuyerCostCenterId.HasValue())
     {
-      errorContainer.AddError(StatusCode.RequestValueMissing, "buyerId");
+      errorContainer.AddError(StatusCode.FieldIsRequired, "buyerId");
     }
     else if (invoiceRequestDto.BuyerId != null)
     {
       if (invoiceRequestDto.BuyerId.Length is < 1 or > 20)
       {
-        errorContainer.AddError(StatusCode.RequestValueValidationFailed, "buyerId");
+        errorContainer.AddError(StatusCode.FieldHasInvalidLength, "buyerId");
       }
     }
 
@@ -1152,19 +1166,19 @@ public class InvoiceService
     invoiceRequestDto.TransactionType.ValidateEnum<TransactionType>("transactionType", errorContainer);
 
     var isRefundOrCredit = invoiceRequestDto.InvoiceType.IsValidEnum<InvoiceType>() &&
-                           invoiceRequestDto.InvoiceType.ToEnum<InvoiceType>() == InvoiceType.Credit ||
+                           invoiceRequestDto.InvoiceType.ToEnum<InvoiceType>() == InvoiceType.Copy ||
                            invoiceRequestDto.TransactionType.IsValidEnum<TransactionType>() &&
                            invoiceRequestDto.TransactionType.ToEnum<TransactionType>() == TransactionType.Refund;
 
     if (isRefundOrCredit && invoiceRequestDto.ReferentDocumentNumber == null)
     {
-      errorContainer.AddError(StatusCode.RequestValueMissing, "referentDocumentNumber");
+      errorContainer.AddError(StatusCode.FieldIsRequired, "referentDocumentNumber");
     }
     else
     {
       if (invoiceRequestDto.ReferentDocumentNumber is {Length: < 1 or > 50})
       {
-        errorContainer.AddError(StatusCode.RequestValueValidationFailed, "referentDocumentNumber");
+        errorContainer.AddError(StatusCode.FieldHasInvalidLength, "referentDocumentNumber");
       }
       else if (invoiceRequestDto.ReferentDocumentNumber is not null)
       {
@@ -1174,7 +1188,7 @@ public class InvoiceService
                                || !parts[0].All(c => char.IsDigit(c) || char.IsLetter(c))
                                || !parts[1].All(c => char.IsDigit(c) || char.IsLetter(c)))
         {
-          errorContainer.AddError(StatusCode.RequestValueFormatInvalid, "referentDocumentNumber");
+          errorContainer.AddError(StatusCode.DataFormatIsInvalid, "referentDocumentNumber");
         }
       }
     }
@@ -1198,7 +1212,7 @@ public class InvoiceService
     {
       if (invoiceRequestDto.InvoiceNumber.Length is < 1 or > 60)
       {
-        errorContainer.AddError(StatusCode.RequestValueValidationFailed, "invoiceNumber");
+        errorContainer.AddError(StatusCode.FieldHasInvalidLength, "invoiceNumber");
       }
     }
 
@@ -1226,15 +1240,15 @@ public class InvoiceService
         {
           if (item.Gtin.Length is < 8 or > 14)
           {
-            errorContainer.AddError(StatusCode.RequestValueValidationFailed, keyGtin);
+            errorContainer.AddError(StatusCode.FieldHasInvalidLength, keyGtin);
           }
         }
 
         var keyName = $"items[{i}].name";
         if (item.Name is not {Length: >= 1 and <= 2048})
-          errorContainer.AddError(StatusCode.RequestValueValidationFailed, keyName);
+          errorContainer.AddError(StatusCode.FieldHasInvalidLength, keyName);
 
-        item.Quantity.ValidateDecimal($"items[{i}].quantity", errorContainer, 14, 3, minLimit: 0.001m);
+        item.Quantity.ValidateDecimal($"items[{i}].quantity", errorContainer, 14, 3, minValue: 0.001m);
 
         item.UnitPrice.ValidateDecimal($"items[{i}].unitPrice", errorContainer, 14, 2);
 
@@ -1251,13 +1265,13 @@ public class InvoiceService
 
             if (!label.HasValue())
             {
-              errorContainer.AddError(StatusCode.RequestValueValidationFailed, key);
+              errorContainer.AddError(StatusCode.FieldHasInvalidLength, key);
               continue;
             }
 
             if (!_taxRatesService.LabelExists(_secureElement.Id, DateTime.Now, label))
             {
-              errorContainer.AddError(StatusCode.InvoiceRequestTaxLabelUnsupported, key);
+              errorContainer.AddError(StatusCode.IncorrectTaxRates, key);
             }
           }
         }

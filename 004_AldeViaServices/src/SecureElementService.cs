@@ -102,7 +102,7 @@ namespace AldeVia.Services
             catch (Exception ex)
             {
                 _logger.LogError(ex, "Unable to deserialize environment parameters");
-                response.AddError(ManufacturerStatusCode.ApplicationError, "");
+                response.AddError(ManufacturerStatusCode.ServerError, "");
             }
 
             return response;
@@ -126,27 +126,27 @@ namespace AldeVia.Services
             var meesageType = await GetMessageType();
             switch (meesageType)
             {
-                case MessageType.SeNotInit:
-                    gsc.Add(StatusCode.OperationFailedPerformDataSync);
+                case MessageType.NotInitialized:
+                    gsc.Add(StatusCode.LPFRNotConfigured);
                     break;
-                case MessageType.PACertificateMsg:
-                    mssc.Add(ManufacturerStatusCode.SeMustBeReregistered);
+                case MessageType.CardIsInvalid:
+                    mssc.Add(ManufacturerStatusCode.CardIsInvalid);
                     break;
-                case MessageType.SeLocked:
-                    gsc.Add(StatusCode.TaxCoreLocked);
+                case MessageType.AuditStorageFull:
+                    gsc.Add(StatusCode.SecurityElementIsLocked);
                     break;
 
                 case MessageType.SePinExpired:
                     mssc.Add(ManufacturerStatusCode.SePinExpired);
                     break;
 
-                case MessageType.SePinRequired:
-                    gsc.Add(StatusCode.SePinRequired);
+                case MessageType.PinRequired:
+                    gsc.Add(StatusCode.YouMustEnterPin);
                     break;
                 default:
                     if (_pinService.IsPinRequired(out _))
                     {
-                        gsc.Add(StatusCode.SePinRequired);
+                        gsc.Add(StatusCode.YouMustEnterPin);
                     }
                     break;
             }
@@ -155,7 +155,7 @@ namespace AldeVia.Services
         public async Task<MessageType> GetMessageType()
         {
             var response = await _secureElementVerifyCardService.Verify();
-            if (response.MessageType == MessageType.SePinRequired)
+            if (response.MessageType == MessageType.PinRequired)
             {
                 if (!_pinService.IsPinRequired(out _))
                 {
@@ -165,11 +165,11 @@ namespace AldeVia.Services
                         var initialized = await Get(csr.Data.UID);
                         if (initialized.Initialized)
                         {
-                            return MessageType.Ok;
+                            return MessageType.AllOk;
                         }
                         else
                         {
-                            return MessageType.SeNotInit;
+                            return MessageType.NotInitialized;
                         }
                     }
                 }

@@ -16,7 +16,7 @@ namespace AldeVia.Services
         private readonly IMemoryCache _memoryCacheService;
         private readonly PinService _pinService;
 
-        private readonly CacheKey _cacheKey = CacheKey.Settings1;
+        private readonly CacheKey _cacheKey = CacheKey.TaxCoreSettings;
 
         public SettingsService(SEExportCertificateService exportCertificateService, IMemoryCache memoryCacheService, PinService pinService)
         {
