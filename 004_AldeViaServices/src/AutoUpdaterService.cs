@@ -16,7 +16,7 @@ namespace AldeVia.Services
 {
     public class AutoUpdaterService : BackgroundService
     {
-        private const string CurrentVersion = "2023.09.18.0";
+        public const string CurrentVersion = "2023.09.18.0";
 
         private readonly ILogger<AutoUpdaterService> _logger;
         private readonly IServiceScopeFactory _scopeFactory;

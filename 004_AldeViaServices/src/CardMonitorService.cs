@@ -17,6 +17,7 @@ namespace AldeVia.Services
         protected readonly ILogger _logger;
         private readonly IServiceScopeFactory _scopeFactory;
         private ISCardMonitor? _monitor;
+        private bool _stopping;
 
         public CardMonitorService(ILogger<CardMonitorService> logger, IServiceScopeFactory scopeFactory)
         {
@@ -44,6 +45,11 @@ namespace AldeVia.Services
                     var seVerifyCardService = scope.ServiceProvider.GetRequiredService<SEVerifyCardService>();
                     var response = await seVerifyCardService.Verify();
                     messageType = response.MessageType;
+                    if (_stopping)
+                    {
+                        // stopped while the card was being checked: start no monitor that nothing would cancel
+                        return;
+                    }
                     if (response.ReaderName.HasValue() && messageType == MessageType.PinRequired)
                     {
                         _monitor = MonitorFactory.Instance.Create(PCSC.SCardScope.System);
@@ -127,6 +133,7 @@ namespace AldeVia.Services
         public async Task StopAsync(CancellationToken stoppingToken)
         {
             _logger.LogInformation("Card Monitor Service is stopping.");
+            _stopping = true;
             _monitor?.Cancel();
             _monitor?.Dispose();
 

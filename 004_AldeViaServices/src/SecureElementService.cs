@@ -36,7 +36,25 @@ namespace AldeVia.Services
             _secureElementVerifyCardService = secureElementVerifyCardService;
         }
 
+        private static readonly SemaphoreSlim _semaphore = new SemaphoreSlim(1);
+
+        /// <summary>
+        /// One caller at a time, so that concurrent first calls do not add the card twice.
+        /// </summary>
         internal async Task<SecureElement> Get(string uid)
+        {
+            await _semaphore.WaitAsync();
+            try
+            {
+                return await Find(uid);
+            }
+            finally
+            {
+                _semaphore.Release();
+            }
+        }
+
+        private async Task<SecureElement> Find(string uid)
         {
             if (!_memoryCacheService.TryGetValue(_cacheKey, out SecureElement secureElement))
             {

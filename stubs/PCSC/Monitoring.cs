@@ -44,6 +44,7 @@ namespace PCSC.Monitoring
         private sealed class VirtualMonitor : ISCardMonitor
         {
             private CancellationTokenSource _cts;
+            private Thread _thread;
 
             public event CardInsertedEvent CardInserted;
             public event CardRemovedEvent CardRemoved;
@@ -54,7 +55,8 @@ namespace PCSC.Monitoring
             {
                 Cancel();
                 var cts = _cts = new CancellationTokenSource();
-                new Thread(() => Poll(readerName, cts.Token)) { IsBackground = true, Name = "PCSC monitor" }.Start();
+                _thread = new Thread(() => Poll(readerName, cts.Token)) { IsBackground = true, Name = "PCSC monitor" };
+                _thread.Start();
             }
 
             private void Poll(string readerName, CancellationToken token)
@@ -86,7 +88,13 @@ namespace PCSC.Monitoring
                 }
             }
 
-            public void Cancel() => _cts?.Cancel();
+            /// <summary>Stops polling; once it returns, no more events are raised.</summary>
+            public void Cancel()
+            {
+                _cts?.Cancel();
+                if (_thread != null && _thread != Thread.CurrentThread) _thread.Join();
+            }
+
 
             public void Dispose() => Cancel();
         }

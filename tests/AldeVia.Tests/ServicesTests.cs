@@ -5,9 +5,10 @@ using AldeVia.Models.TaxCore;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.DependencyInjection;
 using Newtonsoft.Json.Linq;
+using AldeVia.Services;
 using Xunit;
 
-namespace AldeVia.Services.Tests
+namespace AldeVia.Tests
 {
     public class ServicesTests : ServiceHost
     {
