@@ -108,7 +108,7 @@ namespace PCSC.Virtual
             VirtualCard.SaveState(_state);
 
             byte[] counters = [.. Be(counter, 4), .. Be(_state.TotalCounter, 4)];
-            byte[] body = [.. header, .. counters, .. _rsa.Encrypt([.. header, .. counters], RSAEncryptionPadding.OaepSHA256)];
+            byte[] body = [.. header, .. counters, .. _rsa.Encrypt([.. header, .. counters], RSAEncryptionPadding.OaepSHA1)];
             return Sw(0x9000, [.. body, .. Sign(body)]);
         }
 

@@ -31,7 +31,7 @@ namespace PCSC.Virtual
         public static RSA LoadPrivateKey()
         {
             var state = LoadState(LoadSettings());
-            var rsa = RSA.Create();
+            var rsa = CreateRsa();
             rsa.ImportPkcs8PrivateKey(Convert.FromBase64String(state.PrivateKey), out _);
             return rsa;
         }
@@ -55,7 +55,8 @@ namespace PCSC.Virtual
                     settings.LocationName, settings.City, settings.Address, settings.District, settings.Country);
                 if (state.PrivateKey == null || state.Certificate == null || state.MadeFor != madeFor)
                 {
-                    using var rsa = RSA.Create(2048);
+                    using var rsa = CreateRsa();
+                    rsa.KeySize = 2048;
                     state.PrivateKey = Convert.ToBase64String(rsa.ExportPkcs8PrivateKey());
                     state.Certificate = Convert.ToBase64String(CreateCertificate(rsa, settings));
                     state.MadeFor = madeFor;
@@ -84,11 +85,16 @@ namespace PCSC.Virtual
                 if (!settings.ReaderPresent) throw new PCSCException("The smart card reader is no longer available.");
                 if (!settings.CardPresent) throw new RemovedCardException();
                 var state = LoadState(settings);
-                using var rsa = RSA.Create();
+                using var rsa = CreateRsa();
                 rsa.ImportPkcs8PrivateKey(Convert.FromBase64String(state.PrivateKey), out _);
                 return new VirtualApplet(connection, settings, state, rsa).Process(apdu);
             }
         }
+
+        /// <summary>
+        /// Windows' CryptoAPI provider there: it also works under Wine, whose CNG lacks RSA key properties.
+        /// </summary>
+        private static RSA CreateRsa() => OperatingSystem.IsWindows() ? new RSACryptoServiceProvider() : RSA.Create();
 
         private static byte[] CreateCertificate(RSA rsa, CardSettings s)
         {
@@ -107,7 +113,8 @@ namespace PCSC.Virtual
             request.CertificateExtensions.Add(new X509EnhancedKeyUsageExtension(new OidCollection { new Oid("1.3.6.1.4.1.99999.1.1.1.1") }, false));
             request.CertificateExtensions.Add(new X509Extension("1.3.6.1.4.1.99999.1.1.5", Encoding.ASCII.GetBytes(s.ApiUrl ?? ""), false));
             request.CertificateExtensions.Add(new X509Extension("1.3.6.1.4.1.99999.1.1.6", Encoding.ASCII.GetBytes(s.Tin ?? ""), false));
-            using var certificate = request.CreateSelfSigned(DateTimeOffset.UtcNow.AddDays(-1), DateTimeOffset.UtcNow.AddYears(2));
+            using var certificate = request.Create(request.SubjectName, X509SignatureGenerator.CreateForRSA(rsa, RSASignaturePadding.Pkcs1),
+                DateTimeOffset.UtcNow.AddDays(-1), DateTimeOffset.UtcNow.AddYears(2), RandomNumberGenerator.GetBytes(8));
             return certificate.RawData;
         }
 

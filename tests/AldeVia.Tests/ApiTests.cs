@@ -160,9 +160,10 @@ namespace AldeVia.Tests
         }
 
         [Fact]
-        public async Task Hub_RelaysAClientsMessageToEveryClient()
+        public async Task Hub_TellsAClientTheCardsStateAndRelaysItsMessages()
         {
             await StartService();
+            await Received(MessageType.PinRequired);
 
             await Hub.SendAsync("SendMessage", MessageType.AuditInProgress, "AV3D9K2M-AV3D9K2M-1.json");
 

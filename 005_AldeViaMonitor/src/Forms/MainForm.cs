@@ -43,7 +43,7 @@ namespace AldeVia.Monitor.Forms
             }
             else
             {
-                btnSettings.PerformClick();
+                btnSettings_Click(btnSettings, EventArgs.Empty);
             }
 
             await MonitorFlashDriveInserted();
@@ -176,7 +176,7 @@ namespace AldeVia.Monitor.Forms
 
                     foreach (var auditPackage in getLocalAuditResponse.Data.AuditPackages)
                     {
-                        await _hubConnection.SendAsync("SendMessage", MessageType.LocalAudit_InProgress, auditPackage.Name);
+                        await _hubConnection.SendAsync("SendMessage", MessageType.AuditInProgress, auditPackage.Name);
                         auditStarted = true;
                         lblStatus.SetTextSafe($"Снимање '{auditPackage.Name}'");
                         File.WriteAllText(Path.Combine(targetDirectory, auditPackage.Name), auditPackage.AuditPackage.ToJson());
@@ -201,7 +201,7 @@ namespace AldeVia.Monitor.Forms
             {
                 if (auditStarted)
                 {
-                    await _hubConnection.SendAsync("SendMessage", MessageType.LocalAudit_Finished, "");
+                    await _hubConnection.SendAsync("SendMessage", MessageType.AuditCompleted, "");
                 }
             }
         }
@@ -296,13 +296,13 @@ namespace AldeVia.Monitor.Forms
             {
                 lblStatus.SetTextSafe($"Message received: '{messageType}' | {DateTime.Now.ToLongTimeString()}");
                 
-                if(messageType == MessageType.NewAppUpdateInstalled)
+                if(messageType == MessageType.ApplicationUpdateAvailable)
                 {
                     pctUpdateAvailable.SetVisibleSafe(true);
                     return;
                 }
 
-                if (messageType == MessageType.InProgress || messageType.ToString().StartsWith("Audit"))
+                if (messageType == MessageType.CommandInProgress || messageType.ToString().StartsWith("Audit"))
                 {
                     SetAuditStatus(messageType.Value, messageData);
                     return;
@@ -322,7 +322,7 @@ namespace AldeVia.Monitor.Forms
 
                 switch (messageType)
                 {
-                    case MessageType.Ok:
+                    case MessageType.AllOk:
                         {
                             statusText = "Сервис је активан";
                             var statusResponse = await _webApiLPFRService.GetMonitorStatus();
@@ -362,7 +362,7 @@ Tax Core API: {status.TaxCoreApi}
                             operationButtonsEnabled = true;
                             break;
                         }
-                    case MessageType.Initializing:
+                    case MessageType.NotInitialized:
                         statusTextColor = Color.White;
                         backColor = Color.LightCoral;
                         statusText = "Сервис није иницијализован";
@@ -386,12 +386,12 @@ Tax Core API: {status.TaxCoreApi}
                         backColor = Color.LightCoral;
                         statusText = "Не постоји картица";
                         break;
-                    case MessageType.InvalidCard:
+                    case MessageType.CardIsInvalid:
                         statusTextColor = Color.White;
                         backColor = Color.LightCoral;
                         statusText = "Картица није валидна";
                         break;
-                    case MessageType.CardPinRequired:
+                    case MessageType.PinRequired:
                         backColor = Color.NavajoWhite;
                         statusText = "Морате унети ПИН";
                         pinButtonEnabled = true;
@@ -427,25 +427,25 @@ Tax Core API: {status.TaxCoreApi}
 
             switch (messageType)
             {
-                case MessageType.InProgress:
+                case MessageType.CommandInProgress:
                     auditStatus = $"Извршавање команде у току {messageData}";
                     break;
-                case MessageType.AlmostFull:
+                case MessageType.AuditStorageAlmostFull:
                     auditStatus = "Меморија за аудит је скоро пуна";
                     break;
-                case MessageType.Full:
+                case MessageType.AuditStorageFull:
                     auditStatus = "Меморија за аудит је пуна";
                     break;
-                case MessageType.NeedsAudit:
+                case MessageType.AuditRequired:
                     auditStatus = $"Потребан је аудит";
                     break;
-                case MessageType.LocalAudit_InProgress:
+                case MessageType.AuditInProgress:
                     auditStatus = $"Аудит у току {messageData}"; // data: package name
                     break;
-                case MessageType.RegularAudit:
+                case MessageType.AuditTimeForAudit:
                     auditStatus = $"Време је за аудит";
                     break;
-                case MessageType.LocalAudit_Finished:
+                case MessageType.AuditCompleted:
                     auditStatus = $"Аудит је завршен";
                     break;
                 default:
@@ -509,20 +509,20 @@ Tax Core API: {status.TaxCoreApi}
                 if (response.Success)
                 {
                     var data = response.Data;
-                    txtAuditFolder.SetTextSafe(data.SingleOrDefault(x => x.Id == ApplicationSettingsType.AuditFolder)?.Value);
+                    txtAuditFolder.SetTextSafe(data.SingleOrDefault(x => x.Id == ApplicationSettingsType.ESDC_RootFolder)?.Value);
 
                     txtServicePort.SetTextSafe(MonitorSettings.Default.ServicePort.ToString());
                     txtServicePort.SetEnabledSafe(MonitorSettings.Default.RunWebServer);
 
-                    txtDeleteOldRequestsDays.SetTextSafe(data.SingleOrDefault(x => x.Id == ApplicationSettingsType.DeleteOldRequestsDays)?.Value);
+                    txtDeleteOldRequestsDays.SetTextSafe(data.SingleOrDefault(x => x.Id == ApplicationSettingsType.Cleanup_DeleteRequestOlderThanDays)?.Value);
 
-                    txtEmailHost.SetTextSafe(data.SingleOrDefault(x => x.Id == ApplicationSettingsType.EmailHost)?.Value);
-                    txtEmailPort.SetTextSafe(data.SingleOrDefault(x => x.Id == ApplicationSettingsType.EmailPort)?.Value);
-                    txtEmailDisplayName.SetTextSafe(data.SingleOrDefault(x => x.Id == ApplicationSettingsType.EmailDisplayName)?.Value);
-                    txtEmailFrom.SetTextSafe(data.SingleOrDefault(x => x.Id == ApplicationSettingsType.EmailFrom)?.Value);
-                    txtEmailTo.SetTextSafe(data.SingleOrDefault(x => x.Id == ApplicationSettingsType.EmailTo)?.Value);
-                    txtEmailUsername.SetTextSafe(data.SingleOrDefault(x => x.Id == ApplicationSettingsType.EmailUsername)?.Value);
-                    txtEmailPassword.SetTextSafe(data.SingleOrDefault(x => x.Id == ApplicationSettingsType.EmailPassword)?.Value);
+                    txtEmailHost.SetTextSafe(data.SingleOrDefault(x => x.Id == ApplicationSettingsType.Email_Host)?.Value);
+                    txtEmailPort.SetTextSafe(data.SingleOrDefault(x => x.Id == ApplicationSettingsType.Email_Port)?.Value);
+                    txtEmailDisplayName.SetTextSafe(data.SingleOrDefault(x => x.Id == ApplicationSettingsType.Email_DisplayName)?.Value);
+                    txtEmailFrom.SetTextSafe(data.SingleOrDefault(x => x.Id == ApplicationSettingsType.Email_From)?.Value);
+                    txtEmailTo.SetTextSafe(data.SingleOrDefault(x => x.Id == ApplicationSettingsType.Email_To)?.Value);
+                    txtEmailUsername.SetTextSafe(data.SingleOrDefault(x => x.Id == ApplicationSettingsType.Email_Username)?.Value);
+                    txtEmailPassword.SetTextSafe(data.SingleOrDefault(x => x.Id == ApplicationSettingsType.Email_Password)?.Value);
                     btnSaveEmailSettings.SetEnabledSafe(true);
                     btnSaveServiceSettings.SetEnabledSafe(true);
                 }
@@ -549,13 +549,13 @@ Tax Core API: {status.TaxCoreApi}
 
             var settingsToUpdate = new List<ApplicationSettings>()
             {
-                new ApplicationSettings(){Id = ApplicationSettingsType.EmailHost, Value = txtEmailHost.Text},
-                new ApplicationSettings(){Id = ApplicationSettingsType.EmailPort, Value = serviceNewPort.ToString()},
-                new ApplicationSettings(){Id = ApplicationSettingsType.EmailDisplayName, Value = txtEmailDisplayName.Text},
-                new ApplicationSettings(){Id = ApplicationSettingsType.EmailFrom, Value = txtEmailFrom.Text},
-                new ApplicationSettings(){Id = ApplicationSettingsType.EmailTo, Value = txtEmailTo.Text},
-                new ApplicationSettings(){Id = ApplicationSettingsType.EmailUsername, Value = txtEmailUsername.Text},
-                new ApplicationSettings(){Id = ApplicationSettingsType.EmailPassword, Value = txtEmailPassword.Text}
+                new ApplicationSettings(){Id = ApplicationSettingsType.Email_Host, Value = txtEmailHost.Text},
+                new ApplicationSettings(){Id = ApplicationSettingsType.Email_Port, Value = serviceNewPort.ToString()},
+                new ApplicationSettings(){Id = ApplicationSettingsType.Email_DisplayName, Value = txtEmailDisplayName.Text},
+                new ApplicationSettings(){Id = ApplicationSettingsType.Email_From, Value = txtEmailFrom.Text},
+                new ApplicationSettings(){Id = ApplicationSettingsType.Email_To, Value = txtEmailTo.Text},
+                new ApplicationSettings(){Id = ApplicationSettingsType.Email_Username, Value = txtEmailUsername.Text},
+                new ApplicationSettings(){Id = ApplicationSettingsType.Email_Password, Value = txtEmailPassword.Text}
             };
 
             await SaveApplicationSettings(settingsToUpdate);
@@ -581,8 +581,8 @@ Tax Core API: {status.TaxCoreApi}
 
             var settingsToUpdate = new List<ApplicationSettings>()
             {
-                new ApplicationSettings(){Id = ApplicationSettingsType.AuditFolder, Value = txtAuditFolder.Text},
-                new ApplicationSettings(){Id = ApplicationSettingsType.DeleteOldRequestsDays, Value = deleteProcessed.ToString()}
+                new ApplicationSettings(){Id = ApplicationSettingsType.ESDC_RootFolder, Value = txtAuditFolder.Text},
+                new ApplicationSettings(){Id = ApplicationSettingsType.Cleanup_DeleteRequestOlderThanDays, Value = deleteProcessed.ToString()}
             };
 
             if (!txtServicePort.ReadOnly)

@@ -55,7 +55,7 @@ public static class ErrorResponseHandler
         // StatusCode.
         return manufacturerStatusCode switch
         {
-            ManufacturerStatusCode.CertificateHasExpired => "Sertifikat je istekao",
+            ManufacturerStatusCode.CertificateExpired => "Sertifikat je istekao",
             ManufacturerStatusCode.ServerError => "Greška na serveru",
             _ => throw new Exception($"Unexpected manufacturerStatusCode: {manufacturerStatusCode}")
         };
