@@ -11,16 +11,14 @@ namespace AldeVia.Services
         private readonly SqliteDbContext _context;
         private readonly TaxCoreSubmitAuditPackageService _submitAuditPackageService;
         private readonly ExecuteCommandService _executeCommandService;
-        private readonly TaxCoreNotifyCommandProcessedService _notifyCommandProcessedService;
 
         public AuditPackageService(ILogger<AuditPackageService> logger, SqliteDbContext context, TaxCoreSubmitAuditPackageService submitAuditPackageService,
-            ExecuteCommandService executeCommandService, TaxCoreNotifyCommandProcessedService notifyCommandProcessedService)
+            ExecuteCommandService executeCommandService)
         {
             _logger = logger;
             _context = context;
             _submitAuditPackageService = submitAuditPackageService;
             _executeCommandService = executeCommandService;
-            _notifyCommandProcessedService = notifyCommandProcessedService;
         }
 
         /// <summary>
@@ -46,11 +44,7 @@ namespace AldeVia.Services
 
             if (submitResponse.Data?.Commands?.Any() == true)
             {
-                var executeResponse = await _executeCommandService.Execute(submitResponse.Data.Commands);
-                if (executeResponse.Success)
-                {
-                    await _notifyCommandProcessedService.Notify(executeResponse.Data!.CommandExecutions);
-                }
+                await _executeCommandService.ExecuteAndReport(submitResponse.Data.Commands);
             }
 
             return response;

@@ -8,6 +8,7 @@ using AldeVia.Models.Interfaces;
 using AldeVia.Models.Response;
 using AldeVia.Models.TaxCore;
 using AldeVia.SecureElement;
+using AldeVia.TaxCore;
 using CacheKey = AldeVia.Models.EF.CacheKey;
 
 namespace AldeVia.Services
@@ -21,10 +22,12 @@ namespace AldeVia.Services
         private readonly SEExportCertificateService _exportCertificateService;
         private readonly SEForwardDirectiveService _forwardDirectiveService;
         private readonly IHubContext<MessageHub, IMessageClient> _hub;
+        private readonly TaxCoreNotifyCommandProcessedService _notifyCommandProcessedService;
 
         public ExecuteCommandService(ILogger<ExecuteCommandService> logger, SqliteDbContext context, IMemoryCache memoryCacheService,
             SecureElementService secureElementService, SEExportCertificateService exportCertificateService,
-            SEForwardDirectiveService forwardDirectiveService, IHubContext<MessageHub, IMessageClient> hub)
+            SEForwardDirectiveService forwardDirectiveService, IHubContext<MessageHub, IMessageClient> hub,
+            TaxCoreNotifyCommandProcessedService notifyCommandProcessedService)
         {
             _logger = logger;
             _context = context;
@@ -33,6 +36,19 @@ namespace AldeVia.Services
             _exportCertificateService = exportCertificateService;
             _forwardDirectiveService = forwardDirectiveService;
             _hub = hub;
+            _notifyCommandProcessedService = notifyCommandProcessedService;
+        }
+
+        /// <summary>
+        /// Executes commands that came from TaxCore and tells TaxCore how each went.
+        /// </summary>
+        public async Task ExecuteAndReport(IEnumerable<Command> commands)
+        {
+            var executeResponse = await Execute(commands);
+            if (executeResponse.Success)
+            {
+                await _notifyCommandProcessedService.Notify(executeResponse.Data!.CommandExecutions);
+            }
         }
 
         /// <summary>

@@ -32,11 +32,7 @@ namespace AldeVia.Services
             var commandsResponse = await services.GetRequiredService<TaxCoreInitializationCommandService>().Get();
             if (commandsResponse.Success)
             {
-                var executeResponse = await services.GetRequiredService<ExecuteCommandService>().Execute(commandsResponse.Data!);
-                if (executeResponse.Success)
-                {
-                    await services.GetRequiredService<TaxCoreNotifyCommandProcessedService>().Notify(executeResponse.Data!.CommandExecutions);
-                }
+                await services.GetRequiredService<ExecuteCommandService>().ExecuteAndReport(commandsResponse.Data!);
             }
 
             var initialized = await secureElementService.GetMessageType() == MessageType.AllOk;

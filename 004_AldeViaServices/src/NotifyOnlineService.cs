@@ -31,11 +31,7 @@ namespace AldeVia.Services
 
             if (notifyResponse.Data?.Any() == true)
             {
-                var executeResponse = await services.GetRequiredService<ExecuteCommandService>().Execute(notifyResponse.Data);
-                if (executeResponse.Success)
-                {
-                    await services.GetRequiredService<TaxCoreNotifyCommandProcessedService>().Notify(executeResponse.Data!.CommandExecutions);
-                }
+                await services.GetRequiredService<ExecuteCommandService>().ExecuteAndReport(notifyResponse.Data);
             }
 
             return TimeSpan.FromMinutes(services.GetRequiredService<ApplicationSettingsService>().Get<int>(ApplicationSettingsType.Sync_NotifyOnlineMinutes));
