@@ -44,6 +44,10 @@ namespace AldeVia.SecureElement
 
                             response.Data = result;
                         }
+                        else
+                        {
+                            response.Error = amountStatusResponse.Error;
+                        }
                     }
                 }
                 else

@@ -34,6 +34,7 @@ namespace AldeVia.SecureElement
             try
             {
                 var monitorFactory = ContextFactory.Instance;
+                _context?.Dispose();
                 _context = monitorFactory.Establish(SCardScope.System);
                 var szReaders = _context.GetReaders();
 
@@ -63,8 +64,8 @@ namespace AldeVia.SecureElement
                 var readerNameFile = "ReaderSettings\\ReaderName.txt";
                 if (File.Exists(readerNameFile))
                 {
-                    var readerName = File.ReadAllText(readerNameFile);
-                    orderedReaders = orderedReaders.Where(x => string.Compare(x, readerName, true) == 0);
+                    var readerName = File.ReadAllText(readerNameFile).Trim();
+                    orderedReaders = orderedReaders?.Where(x => string.Compare(x, readerName, true) == 0);
                 }
 
                 if (orderedReaders != null && orderedReaders.Any())

@@ -10,6 +10,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Security.Cryptography.X509Certificates;
 using System.Text;
+using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 
 namespace AldeVia.SecureElement
@@ -41,9 +42,10 @@ namespace AldeVia.SecureElement
                     if (certificateResponse.Success)
                     {
                         X509Certificate2 cert = certificateResponse.Data;
-                        var subjectParts = cert.Subject.Split(',').Select(x =>
+                        // a comma inside a quoted value, such as a business name, does not end the part
+                        var subjectParts = Regex.Split(cert.Subject, ",(?=(?:[^\"]*\"[^\"]*\")*[^\"]*$)").Select(x =>
                         {
-                            var vals = x.Trim().Split('=');
+                            var vals = x.Trim().Split('=', 2);
                             return new Tuple<string, string>(vals.ElementAt(0), vals.ElementAt(1));
                         });
 

@@ -37,6 +37,10 @@ namespace AldeVia.SecureElement
                         response.Data = ((decimal)sum / (decimal)threshold) >= 0.75M;
                     }
                 }
+                else
+                {
+                    response.AddError(readerResponse.Status);
+                }
             }
             catch (Exception ex)
             {

@@ -184,6 +184,7 @@ namespace AldeVia.Services
                 httpClient.BaseAddress = new Uri(baseUrl);
                 httpClient.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("*/*"));
                 var httpResponse = await httpClient.GetAsync(method);
+                httpResponse.EnsureSuccessStatusCode();
                 var stream = await httpResponse.Content.ReadAsStreamAsync();
 
                 using var contentStream = stream;
@@ -193,6 +194,8 @@ namespace AldeVia.Services
             catch (Exception ex)
             {
                 _logger.LogError($"Error downloading update package: {baseUrl}{method}{Environment.NewLine}{ex}");
+                // no update info is saved and no update announced for a package that is not there
+                throw;
             }
         }
 

@@ -52,6 +52,7 @@ namespace AldeVia.Services
                     }
                     if (response.ReaderName.HasValue() && messageType == MessageType.PinRequired)
                     {
+                        _monitor?.Dispose();
                         _monitor = MonitorFactory.Instance.Create(PCSC.SCardScope.System);
                         _monitor.CardInserted += monitor_CardInserted;
                         _monitor.CardRemoved += monitor_CardRemoved;
@@ -69,25 +70,43 @@ namespace AldeVia.Services
                     _logger.LogError(ex, "Error trying to start smart card monitoring");
                 }
 
-                await SendStatusChangedHubMessage(scope, messageType);
+                try
+                {
+                    await SendStatusChangedHubMessage(scope, messageType);
+                }
+                catch (Exception ex)
+                {
+                    _logger.LogError(ex, "Error sending the card state to the hub");
+                }
             }
 
-            if (!monitoringStarted)
+            // the next try runs on its own, so no await chain grows, and none starts once the service stops
+            if (!monitoringStarted && !_stopping)
             {
-                await Task.Run(async () =>
+                _ = Task.Run(async () =>
                 {
                     await Task.Delay(1000);
-                    await StartMonitoring();
+                    if (!_stopping)
+                    {
+                        await StartMonitoring();
+                    }
                 });
             }
         }
 
         private async void monitor_CardInserted(object sender, CardStatusEventArgs e)
         {
-            using var scope = _scopeFactory.CreateScope();
-            var seVerifyCardService = scope.ServiceProvider.GetRequiredService<SEVerifyCardService>();
-            var response = await seVerifyCardService.Verify();
-            await SendStatusChangedHubMessage(scope, response.MessageType);
+            try
+            {
+                using var scope = _scopeFactory.CreateScope();
+                var seVerifyCardService = scope.ServiceProvider.GetRequiredService<SEVerifyCardService>();
+                var response = await seVerifyCardService.Verify();
+                await SendStatusChangedHubMessage(scope, response.MessageType);
+            }
+            catch (Exception ex)
+            {
+                _logger.LogError(ex, "Error handling the inserted card");
+            }
         }
 
         private async Task SendStatusChangedHubMessage(IServiceScope scope, MessageType messageType)
@@ -104,10 +123,17 @@ namespace AldeVia.Services
         private async void monitor_CardRemoved(object sender, CardStatusEventArgs e)
         {
             _logger.LogInformation("Card removed, setting PIN required!");
-            using var scope = _scopeFactory.CreateScope();
-            var pinService = scope.ServiceProvider.GetRequiredService<PinService>();
-            pinService.SetPin(default);
-            await SendStatusChangedHubMessage(scope, MessageType.NoCardFound);
+            try
+            {
+                using var scope = _scopeFactory.CreateScope();
+                var pinService = scope.ServiceProvider.GetRequiredService<PinService>();
+                pinService.SetPin(default);
+                await SendStatusChangedHubMessage(scope, MessageType.NoCardFound);
+            }
+            catch (Exception ex)
+            {
+                _logger.LogError(ex, "Error handling the removed card");
+            }
         }
 
         private async void monitorException(object sender, PCSCException exception)
@@ -122,10 +148,17 @@ namespace AldeVia.Services
 
             }
 
-            using var scope = _scopeFactory.CreateScope();
-            var pinService = scope.ServiceProvider.GetRequiredService<PinService>();
-            pinService.SetPin(default);
-            await SendStatusChangedHubMessage(scope, MessageType.Error);
+            try
+            {
+                using var scope = _scopeFactory.CreateScope();
+                var pinService = scope.ServiceProvider.GetRequiredService<PinService>();
+                pinService.SetPin(default);
+                await SendStatusChangedHubMessage(scope, MessageType.Error);
+            }
+            catch (Exception ex)
+            {
+                _logger.LogError(ex, "Error handling the monitor's exception");
+            }
 
             StartMonitoring();
         }

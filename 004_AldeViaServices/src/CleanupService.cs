@@ -67,6 +67,7 @@ namespace AldeVia.Services
 
         public void Dispose()
         {
+            _timer?.Dispose();
         }
     }
 }

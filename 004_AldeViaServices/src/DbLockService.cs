@@ -11,7 +11,7 @@ namespace AldeVia.Services
 
         public static async Task Lock()
         {
-            await dbLock.WaitAsync(2000);
+            await dbLock.WaitAsync();
         }
 
         public static void Unlock()

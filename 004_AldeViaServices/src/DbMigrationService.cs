@@ -45,7 +45,7 @@ namespace AldeVia.Services
                 _context.Database.ExecuteSqlRaw(_scripts[i]);
             }
 
-            return _scripts.Length;
+            return _scripts.Length - 1;
         }
     }
 }

@@ -758,7 +758,7 @@ public class InvoiceService
                 Modulus = _publicKey.Take(256).ToArray(), Exponent = _publicKey.Skip(256).Take(3).ToArray()
         };
 
-        RSACryptoServiceProvider rsaProvider = new RSACryptoServiceProvider();
+        using RSACryptoServiceProvider rsaProvider = new RSACryptoServiceProvider();
         rsaProvider.ImportParameters(rsaParameters);
 
         _auditPackage.Payload = Convert.ToBase64String(msEncrypt.ToArray());
@@ -950,12 +950,12 @@ public class InvoiceService
       AppendJournalLine(builder, '=');
 
       var itemLabelText = Translate(TranslationKey.Name);
-      var itemQuantityText = Translate(TranslationKey.QuanityShort).PadLeft(_column2TotalWidth - itemLabelText.Length);
-      var itemPriceText = Translate(TranslationKey.Price).PadLeft(_column3TotalWidth - itemLabelText.Length - itemQuantityText.Length);
+      var itemPriceText = Translate(TranslationKey.Price).PadLeft(_column2TotalWidth - itemLabelText.Length);
+      var itemQuantityText = Translate(TranslationKey.QuanityShort).PadLeft(_column3TotalWidth - itemLabelText.Length - itemPriceText.Length);
       var itemTotalText = Translate(TranslationKey.Total).PadLeft(_journalLineWidth - itemLabelText.Length - itemQuantityText.Length - itemPriceText.Length);
 
       // LIST OF ITEMS
-      AppendJournalLine(builder, itemLabelText + itemQuantityText + itemPriceText + itemTotalText);
+      AppendJournalLine(builder, itemLabelText + itemPriceText + itemQuantityText + itemTotalText);
       
       foreach (var item in _invoiceRequest.Items)
       {

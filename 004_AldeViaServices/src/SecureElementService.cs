@@ -56,7 +56,7 @@ namespace AldeVia.Services
 
         private async Task<SecureElement> Find(string uid)
         {
-            if (!_memoryCacheService.TryGetValue(_cacheKey, out SecureElement secureElement))
+            if (!_memoryCacheService.TryGetValue(_cacheKey, out SecureElement secureElement) || secureElement.Uid != uid)
             {
                 secureElement = _context.SecureElements.Where(x => string.Compare(x.Uid, uid) == 0).SingleOrDefault();
 

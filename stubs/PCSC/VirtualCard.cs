@@ -98,8 +98,8 @@ namespace PCSC.Virtual
 
         private static byte[] CreateCertificate(RSA rsa, CardSettings s)
         {
-            // The caller splits the subject on ',' and '=', so those characters must not appear in any value.
-            static string Clean(string value) => new string((value ?? "").Where(c => !",=+;\"<>#\r\n".Contains(c)).ToArray()).Trim();
+            // A value with ',' or '=' is quoted in the subject, as a business name may be; the rest are left out.
+            static string Clean(string value) => new string((value ?? "").Where(c => !"+;\"<>#\r\n".Contains(c)).ToArray()).Trim();
             var name = new X500DistinguishedNameBuilder();
             name.AddCountryOrRegion(Clean(s.Country));
             name.AddStateOrProvinceName(Clean(s.District));

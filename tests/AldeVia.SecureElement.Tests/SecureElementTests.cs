@@ -79,12 +79,13 @@ namespace AldeVia.SecureElement.Tests
         [Fact]
         public async Task CertificateData_GivesTheCardsUidTinAndTaxCoreUrl()
         {
-            Card("{\"Uid\":\"TST12345\",\"Tin\":\"101010101\",\"ApiUrl\":\"http://127.0.0.1:7301/\"}");
+            Card("{\"Uid\":\"TST12345\",\"Tin\":\"101010101\",\"ApiUrl\":\"http://127.0.0.1:7301/\",\"BusinessName\":\"Pekara Zora, d.o.o.\"}");
 
             var response = await Get<SEExportCertificateService>().GetCertificateData();
 
             Assert.True(response.Success);
             Assert.Equal("TST12345", response.Data.UID);
+            Assert.Equal("Pekara Zora, d.o.o.", response.Data.BusinessName);
             Assert.Equal("101010101", response.Data.Tin);
             Assert.Equal("http://127.0.0.1:7301/", response.Data.ApiUrl);
             Assert.True(response.Data.ExpirationDate > DateTime.UtcNow);
@@ -228,6 +229,7 @@ namespace AldeVia.SecureElement.Tests
 
             Assert.Equal(new[] { code }, (await Get<SEExportCertificateService>().GetCertificateData()).Error.ModelState.Single().Errors);
             Assert.Equal(new[] { code }, (await Get<SEVerifyPinService>().VerifyPin(1234)).Error.ModelState.Single().Errors);
+            Assert.Equal(new[] { code }, (await Get<SEForwardDirectiveService>().Forward("fw==")).Error.ModelState.Single().Errors);
         }
     }
 }

@@ -37,7 +37,7 @@ namespace AldeVia.Tests
         {
             await StartService("--environment", "Development");
 
-            Assert.Equal("2", (string)await GetJson($"ApplicationSettings/{ApplicationSettingsType.DB_LastScriptIndex}"));
+            Assert.Equal("1", (string)await GetJson($"ApplicationSettings/{ApplicationSettingsType.DB_LastScriptIndex}"));
             Assert.True((await new HttpClient().GetAsync(Url + "/swagger/v1/swagger.json")).IsSuccessStatusCode);
             Client.DefaultRequestHeaders.Add("Accept-Language", "sr-Latn-RS");
             Assert.Equal("Kartica bezbednosnog elementa nije inicijalizovana.", (string)(await Send(HttpMethod.Post, "invoices", Invoice)).Body["message"]);
@@ -235,6 +235,11 @@ namespace AldeVia.Tests
             await WaitFor($"http://127.0.0.1:{port}/lanvovio-lpfr-update-info.json");
             await StartService();
             var updater = Host.Services.GetRequiredService<AutoUpdaterService>();
+            var updateInfo = Path.Combine(AppContext.BaseDirectory, "Update", "update-info.json");
+
+            var missing = Newtonsoft.Json.JsonConvert.DeserializeObject<AldeVia.Models.Helpers.UpdateInfo>("{\"version\":\"2026.12.18.0\",\"files\":[{\"name\":\"missing.7z\",\"type\":\"DB\"}]}")!;
+            await Assert.ThrowsAsync<HttpRequestException>(() => updater.SaveUpdateInfo(missing, $"http://127.0.0.1:{port}/"));
+            Assert.False(File.Exists(updateInfo));
 
             await updater.SaveUpdateInfo(Newtonsoft.Json.JsonConvert.DeserializeObject<AldeVia.Models.Helpers.UpdateInfo>(File.ReadAllText(Path.Combine(folder, "lanvovio-lpfr-update-info.json")))!, $"http://127.0.0.1:{port}/");
 

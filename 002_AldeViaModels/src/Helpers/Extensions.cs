@@ -294,7 +294,7 @@ namespace AldeVia.Models.Helpers
                 result.Add(0x00);
             }
 
-            if (value.HasValue())
+            if (!string.IsNullOrEmpty(value))
             {
 
                 result.AddRange(Encoding.ASCII.GetBytes(value));
