@@ -46,7 +46,15 @@ internal static class Program
 
             if (settings.RunWebServer)
             {
-                serviceProvider.GetRequiredService<WebServerHost>().Start();
+                try
+                {
+                    serviceProvider.GetRequiredService<WebServerHost>().Start();
+                }
+                catch (Exception ex)
+                {
+                    // the Monitor still opens, so that another port can be chosen in its settings
+                    logger.Error(ex, "Unable to start the web server");
+                }
             }
 
             var mainForm = serviceProvider.GetRequiredService<MainForm>();

@@ -1,11 +1,12 @@
 /*
  * Hosts the embedded ASP.NET Core service in-process on the port set in MonitorSettings. Start
- * resets the device serial number once on first run, then builds and launches the host without
- * waiting. Stop shuts the host down on a background task and clears the reference.
+ * resets the device serial number once on first run, then builds and launches the host, waiting only
+ * until it has started or failed to. Stop clears the reference and shuts that host down on a background task.
  */
 using System.Threading.Tasks;
 using Microsoft.AspNetCore.Hosting;
 using Microsoft.Extensions.Configuration;
+using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Hosting;
 using Microsoft.Extensions.Logging;
 using NLog.Web;
@@ -20,7 +21,7 @@ public class WebServerHost
     private readonly ApplicationSettingsService _applicationSettingsService;
 
     /// <summary>
-    /// Null until Start builds a host, and set back to null by Stop.
+    /// Null until Start builds a host, and set back to null by Stop or a failed start.
     /// </summary>
     private IHost? _host;
 
@@ -49,20 +50,28 @@ public class WebServerHost
         _logger.LogInformation($"Starting web server on http://*:{MonitorSettings.Default.ServicePort}");
         _host = CreateWebHostBuilder().Build();
         // Not awaited: Start returns while the host keeps running in the background until
-        // StopAsync is called.
-        _host.RunAsync();
+        // StopAsync is called. A failure to start, such as a port in use, reaches the caller.
+        var started = _host.Services.GetRequiredService<IHostApplicationLifetime>().ApplicationStarted;
+        var running = _host.RunAsync();
+        Task.WaitAny(running, Task.Delay(Timeout.Infinite, started));
+        if (running.IsFaulted)
+        {
+            _host = null;
+            running.GetAwaiter().GetResult();
+        }
         _logger.LogInformation($"Web server started on http://*:{MonitorSettings.Default.ServicePort}");
     }
 
     public void Stop()
     {
         _logger.LogInformation($"Stopping web server on http://*:{MonitorSettings.Default.ServicePort}");
+        var host = _host;
+        _host = null;
         Task.Factory.StartNew(() =>
         {
             try
             {
-                _host?.StopAsync();
-                _host = null;
+                host?.StopAsync();
             }
             catch
             {

@@ -35,7 +35,16 @@ namespace AldeVia.Tests
         [Fact]
         public async Task Start_MigratesTheDatabaseServesSwaggerAndTakesTheRequestCulture()
         {
-            await StartService("--environment", "Development");
+            // a settings file beside the service does not override the command line
+            File.WriteAllText("appsettings.json", $"{{\"Urls\":\"http://127.0.0.1:{FreePort()}\"}}");
+            try
+            {
+                await StartService("--environment", "Development");
+            }
+            finally
+            {
+                File.Delete("appsettings.json");
+            }
 
             Assert.Equal("1", (string)await GetJson($"ApplicationSettings/{ApplicationSettingsType.DB_LastScriptIndex}"));
             Assert.True((await new HttpClient().GetAsync(Url + "/swagger/v1/swagger.json")).IsSuccessStatusCode);

@@ -65,6 +65,25 @@ namespace AldeVia.Tests
         }
 
         [Fact]
+        public void CopyAll_SkippedFilesStillCopySubfoldersAndAFailedFileIsNotForgotten()
+        {
+            var source = Directory.CreateTempSubdirectory("aldevia-copy-").FullName;
+            var target = Directory.CreateTempSubdirectory("aldevia-copy-").FullName;
+            Directory.CreateDirectory(Path.Combine(source, "DB"));
+            File.WriteAllText(Path.Combine(source, "appsettings.json"), "{}");
+            File.WriteAllText(Path.Combine(source, "DB", "1.sql"), "");
+            var copy = new CopyFileService(NullLogger<CopyFileService>.Instance);
+
+            Assert.True(copy.CopyAll(source, target, new List<string> { "appsettings.json" }));
+            Assert.True(File.Exists(Path.Combine(target, "DB", "1.sql")));
+
+            // a folder where a file should go makes that copy fail; the files after it still copy
+            for (var i = 0; i < 9; i++) File.WriteAllText(Path.Combine(source, $"{i}.txt"), "");
+            Directory.CreateDirectory(Path.Combine(target, "appsettings.json"));
+            Assert.False(copy.CopyAll(source, target));
+        }
+
+        [Fact]
         public async Task Unreachable_TheServiceDownIsAnErrorNotAnException()
         {
             _webApi.SetBaseUrl("127.0.0.1", FreePort());

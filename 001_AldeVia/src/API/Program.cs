@@ -48,8 +48,9 @@ namespace AldeVia.API
                 var env = hostingContext.HostingEnvironment;
                 //We tell the AppConfiguration where to find the parameters from.
                 config.SetBasePath(env.ContentRootPath);
-                config.AddCommandLine(args);
                 config.AddJsonFile("appsettings.json", optional: true, reloadOnChange: true);
+                config.AddEnvironmentVariables();
+                config.AddCommandLine(args);
             });
             hostBuilder.UseNLog();
             return hostBuilder;

@@ -62,7 +62,7 @@ namespace AldeVia.Monitor.Forms
         private void httpClientDownloadWithProgress_ProgressChanged(long? totalFileSize, long totalBytesDownloaded, double? progressPercentage)
         {
             lblStatus.Text = $"Преузимање инсталације {progressPercentage:N0}%...";
-            progressBar2.Value = (int)progressPercentage;
+            progressBar2.Value = (int)(progressPercentage ?? 0);
         }
 
         public DialogResult ShowDialog(ServiceInstallConfiguration configuration)

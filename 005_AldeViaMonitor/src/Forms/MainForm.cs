@@ -72,6 +72,12 @@ namespace AldeVia.Monitor.Forms
             {
                 _logger.LogInformation("Trying to connect to signalr hub");
                 lblStatus.SetTextSafe("Trying to connect to signalr hub");
+                if (_hubConnection != null)
+                {
+                    // the previous connection is let go, so that its messages and its Closed reconnect stop
+                    _hubConnection.Closed -= hubConnection_Closed;
+                    await _hubConnection.DisposeAsync();
+                }
                 _hubConnection = new HubConnectionBuilder()
                                   .WithUrl($"http://{MonitorSettings.Default.ServiceIp}:{MonitorSettings.Default.ServicePort}/LpfrMessageHub")
                                   .Build();
@@ -477,8 +483,12 @@ Tax Core API: {status.TaxCoreApi}
             }
             MonitorSettings.Default.Save();
 
-            WindowState = FormWindowState.Minimized;
-            e.Cancel = true;
+            // a configured Monitor stays in the tray; one left unconfigured closes
+            if (MonitorSettings.Default.IsConfigured)
+            {
+                WindowState = FormWindowState.Minimized;
+                e.Cancel = true;
+            }
         }
 
         private async void btnInitialize_Click(object sender, EventArgs e)
@@ -610,7 +620,7 @@ Tax Core API: {status.TaxCoreApi}
         private void btnSelectAuditFolder_Click(object sender, EventArgs e)
         {
             var currentFolder = txtAuditFolder.Text;
-            var fullPath = Path.GetFullPath(currentFolder);
+            var fullPath = currentFolder.HasValue() ? Path.GetFullPath(currentFolder) : "";
             var fbd = new FolderBrowserDialog() { SelectedPath = fullPath };
 
             var result = fbd.ShowDialog();

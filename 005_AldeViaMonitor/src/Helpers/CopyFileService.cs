@@ -35,7 +35,7 @@ public class CopyFileService
         // It does nothing if the folder already exists.
         Directory.CreateDirectory(targetDir);
 
-        var success = false;
+        var success = true;
 
         var files = Directory.GetFiles(sourceDir);
         if (files.Any())
@@ -74,7 +74,7 @@ public class CopyFileService
                             }
                         }
 
-                        success = fileSuccess;
+                        success &= fileSuccess;
                     }
                 }
             }

@@ -29,7 +29,8 @@ public class RegistryService
             {
                 // Passing null returns the base key itself. The subkey is opened writable, and if
                 // it does not exist the result is null and nothing is changed.
-                var key = GetRegistryKey(null)?.OpenSubKey(@"SYSTEM\CurrentControlSet\Control\Cryptography\Configuration\Local\SSL\00010003", true);
+                using var baseKey = GetRegistryKey(null);
+                using var key = baseKey?.OpenSubKey(@"SYSTEM\CurrentControlSet\Control\Cryptography\Configuration\Local\SSL\00010003", true);
                 if (key != null)
                 {
                     var functionsObj = key.GetValue("Functions");
@@ -82,7 +83,10 @@ public class RegistryService
 
         if (!string.IsNullOrEmpty(keyPath))
         {
-            return registryKey.OpenSubKey(keyPath);
+            using (registryKey)
+            {
+                return registryKey.OpenSubKey(keyPath);
+            }
         }
 
         return registryKey;

@@ -26,7 +26,7 @@ namespace AldeVia.Api.Helpers
             {
                 var preferredCultures = acceptLanguageHeaderValues
                     .SelectMany(x => x.Split(','))
-                    .Select(x => x.Trim());
+                    .Select(x => x.Split(';')[0].Trim());
 
                 var matchedCulture = _supportedLanguages.Intersect(preferredCultures).FirstOrDefault();
 

@@ -18,7 +18,7 @@ namespace AldeVia.Api.Helpers
 
         public async Task Invoke(HttpContext context)
         {
-            this.logger.BeginScope(new Dictionary<string, object>
+            using var scope = this.logger.BeginScope(new Dictionary<string, object>
             {
                 ["CorrelationId"] = Guid.NewGuid().ToString()
             });
