@@ -79,10 +79,6 @@ public class CopyFileService
                 }
             }
         }
-        else
-        {
-            success = true;
-        }
 
         if (success)
         {
