@@ -7,7 +7,7 @@ set -euo pipefail
 cd "$(dirname "$0")"
 command -v wine >/dev/null && command -v Xvfb >/dev/null || {
   apt-get update -qq && DEBIAN_FRONTEND=noninteractive apt-get install -y -qq --no-install-recommends wine wine64 fonts-liberation xvfb; }
-dotnet publish 005_AldeViaMonitor/AldeVia.Monitor.csproj -c Release -r win-x64 --self-contained true -o .run/monitor -v q -nologo
+dotnet publish AldeVia.Monitor/AldeVia.Monitor.csproj -c Release -r win-x64 --self-contained true -o .run/monitor -v q -nologo
 export WINEPREFIX="$PWD/.run/wineprefix" WINEDEBUG=-all ALDEVIA_VCARD_HOME="$PWD/.run/vcard"
 mkdir -p "$ALDEVIA_VCARD_HOME"
 if [ ! -d "$WINEPREFIX" ]; then

@@ -6,9 +6,9 @@ cd "$(dirname "$0")"
 command -v sqlite3 >/dev/null && command -v 7za >/dev/null || { apt-get update -qq && apt-get install -y -qq sqlite3 p7zip-full; }
 export ALDEVIA_VCARD_HOME="$PWD/.run/vcard" PATH="$PWD/stubs:$PATH"
 mkdir -p "$ALDEVIA_VCARD_HOME"
-dotnet build 001_AldeVia/AldeVia.API.csproj -v q -nologo
+dotnet build AldeVia.API/AldeVia.API.csproj -v q -nologo
 dotnet build stubs/TaxCore/TaxCore.csproj -v q -nologo
 dotnet stubs/TaxCore/bin/Debug/net10.0/TaxCore.dll --urls http://127.0.0.1:7300 > .run/taxcore.log 2>&1 &
 trap 'kill $!' EXIT
-cd 001_AldeVia/bin/Debug/net10.0
+cd AldeVia.API/bin/Debug/net10.0
 dotnet AldeVia.API.dll --urls "http://127.0.0.1:${PORT:-5000}" "$@"
