@@ -33,9 +33,9 @@ namespace AldeVia.SecureElement
             var response = new ReaderResponse();
             try
             {
-                var monitorFactory = ContextFactory.Instance;
+                var contextFactory = ContextFactory.Instance;
                 _context?.Dispose();
-                _context = monitorFactory.Establish(SCardScope.System);
+                _context = contextFactory.Establish(SCardScope.System);
                 var szReaders = _context.GetReaders();
 
                 // Exclude Windows Hello virtual readers

@@ -64,8 +64,8 @@ namespace AldeVia.SecureElement
                             ExpirationDate = cert.GetExpirationDateString().ToUniversalDateTime().Value
                         };
 
-                        var oidPrefix = "";
                         var apiUrlOid = "";
+                        var tinOid = "";
                         foreach (var extension in cert.Extensions)
                         {
                             if (extension is X509EnhancedKeyUsageExtension)
@@ -80,16 +80,16 @@ namespace AldeVia.SecureElement
                                         oidGroups.RemoveAt(oidGroups.Count - 1);
                                         oidGroups.RemoveAt(oidGroups.Count - 1);
 
-                                        oidPrefix = string.Join(".", oidGroups) + ".5";
-                                        apiUrlOid = string.Join(".", oidGroups) + ".6";
+                                        apiUrlOid = string.Join(".", oidGroups) + ".5";
+                                        tinOid = string.Join(".", oidGroups) + ".6";
                                     }
                                 }
                             }
-                            else if (extension.Oid.Value == oidPrefix)
+                            else if (extension.Oid.Value == apiUrlOid)
                             {
                                 certificateData.ApiUrl = System.Text.Encoding.ASCII.GetString(extension.RawData);
                             }
-                            else if (extension.Oid.Value == apiUrlOid)
+                            else if (extension.Oid.Value == tinOid)
                             {
                                 certificateData.Tin = System.Text.Encoding.ASCII.GetString(extension.RawData);
                             }

@@ -989,11 +989,11 @@ public class InvoiceService
       }
 
       var taxGroupText = Translate(TranslationKey.Label);
-      var taxRateText = Translate(TranslationKey.Title).PadLeft(_column2TotalWidth - taxGroupText.Length);
-      var taxNameText = Translate(TranslationKey.Rate).PadLeft(_column3TotalWidth - taxGroupText.Length - taxRateText.Length);
-      var taxAmountText = Translate(TranslationKey.Tax).PadLeft(_journalLineWidth - taxGroupText.Length - taxRateText.Length - taxNameText.Length);
+      var taxNameText = Translate(TranslationKey.Title).PadLeft(_column2TotalWidth - taxGroupText.Length);
+      var taxRateText = Translate(TranslationKey.Rate).PadLeft(_column3TotalWidth - taxGroupText.Length - taxNameText.Length);
+      var taxAmountText = Translate(TranslationKey.Tax).PadLeft(_journalLineWidth - taxGroupText.Length - taxNameText.Length - taxRateText.Length);
 
-      AppendJournalLine(builder, taxGroupText + taxRateText + taxNameText + taxAmountText);
+      AppendJournalLine(builder, taxGroupText + taxNameText + taxRateText + taxAmountText);
 
       foreach (var taxItem in _invoiceResponse.TaxItems)
       {
@@ -1077,9 +1077,9 @@ public class InvoiceService
                                  bool alignCenter = false,
                                  char paddingChar = ' ')
   {
-    var semiLine = text.Split(_journalLineWidth);
+    var lines = text.Split(_journalLineWidth);
 
-    foreach (var line in semiLine)
+    foreach (var line in lines)
     {
       if (alignCenter && line.Length < _journalLineWidth) // just for alignment to middle
       {

@@ -96,24 +96,24 @@ namespace AldeVia.Services
                 string uid = null;
                 if (response.Success)
                 {
-                    var x = await _secureElementExportCertificateService.GetCertificateData();
-                    if (!x.Success)
+                    var certificateResponse = await _secureElementExportCertificateService.GetCertificateData();
+                    if (!certificateResponse.Success)
                     {
-                        response.AddError(x.Error);
+                        response.AddError(certificateResponse.Error);
                     }
                     else
                     {
-                        uid = x.Data.UID;
+                        uid = certificateResponse.Data.UID;
                     }
                 }
 
                 if (response.Success)
                 {
-                    var s = await Get(uid);
+                    var secureElement = await Get(uid);
 
-                    if (s.TaxCoreConfiguration.HasValue())
+                    if (secureElement.TaxCoreConfiguration.HasValue())
                     {
-                        response.Data = Newtonsoft.Json.JsonConvert.DeserializeObject<EnvironmentParameters>(s.TaxCoreConfiguration);
+                        response.Data = Newtonsoft.Json.JsonConvert.DeserializeObject<EnvironmentParameters>(secureElement.TaxCoreConfiguration);
                     }
                 }
             }
@@ -132,17 +132,17 @@ namespace AldeVia.Services
             var mssc = new List<ManufacturerStatusCode>();
             await GetCurrentErrors(gsc, mssc);
 
-            var s = new List<string>();
-            s.AddRange(gsc.Select(x => x.ToStingCode()));
-            s.AddRange(mssc.Select(x => x.ToStingCode()));
+            var errors = new List<string>();
+            errors.AddRange(gsc.Select(x => x.ToStingCode()));
+            errors.AddRange(mssc.Select(x => x.ToStingCode()));
 
-            return s;
+            return errors;
         }
 
         internal async Task GetCurrentErrors(List<StatusCode> gsc, List<ManufacturerStatusCode> mssc)
         {
-            var meesageType = await GetMessageType();
-            switch (meesageType)
+            var messageType = await GetMessageType();
+            switch (messageType)
             {
                 case MessageType.NotInitialized:
                     gsc.Add(StatusCode.LPFRNotConfigured);
@@ -177,11 +177,11 @@ namespace AldeVia.Services
             {
                 if (!_pinService.IsPinRequired(out _))
                 {
-                    var csr = await _secureElementExportCertificateService.GetCertificateData();
-                    if (csr.Success)
+                    var certificateResponse = await _secureElementExportCertificateService.GetCertificateData();
+                    if (certificateResponse.Success)
                     {
-                        var initialized = await Get(csr.Data.UID);
-                        if (initialized.Initialized)
+                        var secureElement = await Get(certificateResponse.Data.UID);
+                        if (secureElement.Initialized)
                         {
                             return MessageType.AllOk;
                         }

@@ -544,8 +544,8 @@ Tax Core API: {status.TaxCoreApi}
             List<string> errors = new List<string>();
             if (!txtEmailDisplayName.Text.HasValue()) { errors.Add($"Морате унети '{lblEmailDisplayName.Text}'"); }
             if (!txtEmailHost.Text.HasValue()) { errors.Add($"Морате унети '{lblEmailHost.Text}'"); }
-            int serviceNewPort;
-            if (!int.TryParse(txtEmailPort.Text, out serviceNewPort)) { errors.Add($"Неисправан '{lblEmailPort.Text}'"); }
+            int emailPort;
+            if (!int.TryParse(txtEmailPort.Text, out emailPort)) { errors.Add($"Неисправан '{lblEmailPort.Text}'"); }
             if (!txtEmailFrom.Text.HasValue()) { errors.Add($"Морате унети '{lblEmailFrom.Text}'"); }
             if (!txtEmailTo.Text.HasValue()) { errors.Add($"Морате унети '{lblEmailTo.Text}'"); }
             if (!txtEmailUsername.Text.HasValue()) { errors.Add($"Морате унети '{lblEmailUsername.Text}'"); }
@@ -560,7 +560,7 @@ Tax Core API: {status.TaxCoreApi}
             var settingsToUpdate = new List<ApplicationSettings>()
             {
                 new ApplicationSettings(){Id = ApplicationSettingsType.Email_Host, Value = txtEmailHost.Text},
-                new ApplicationSettings(){Id = ApplicationSettingsType.Email_Port, Value = serviceNewPort.ToString()},
+                new ApplicationSettings(){Id = ApplicationSettingsType.Email_Port, Value = emailPort.ToString()},
                 new ApplicationSettings(){Id = ApplicationSettingsType.Email_DisplayName, Value = txtEmailDisplayName.Text},
                 new ApplicationSettings(){Id = ApplicationSettingsType.Email_From, Value = txtEmailFrom.Text},
                 new ApplicationSettings(){Id = ApplicationSettingsType.Email_To, Value = txtEmailTo.Text},
