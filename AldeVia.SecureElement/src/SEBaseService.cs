@@ -138,7 +138,7 @@ namespace AldeVia.SecureElement
 
         protected CommandApdu GetSelectAppBytes()
         {
-            var command = new CommandApdu(IsoCase.Case4Short, _reader.ActiveProtocol)
+            return new CommandApdu(IsoCase.Case4Short, _reader.ActiveProtocol)
             {
                 CLA = 0x00,
                 Instruction = InstructionCode.SelectFile,
@@ -163,8 +163,6 @@ namespace AldeVia.SecureElement
                 0x65,
                 }
             };
-
-            return command;
         }
 
         protected CommandApdu PINVerify(int pin)

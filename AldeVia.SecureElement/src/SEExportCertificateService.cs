@@ -148,8 +148,6 @@ namespace AldeVia.SecureElement
                         }
                         else
                         {
-                            var responseData = responseApdu.GetData();
-
                             certificate = new X509Certificate2(responseApdu.GetData());
 
                             _memoryCacheService.Set<X509Certificate2>(_cacheKeyX509Cetificate, certificate);

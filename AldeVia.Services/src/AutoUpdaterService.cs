@@ -185,11 +185,9 @@ namespace AldeVia.Services
                 httpClient.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("*/*"));
                 var httpResponse = await httpClient.GetAsync(method);
                 httpResponse.EnsureSuccessStatusCode();
-                var stream = await httpResponse.Content.ReadAsStreamAsync();
-
-                using var contentStream = stream;
-                using var stream2 = new FileStream(fileName, FileMode.Create, FileAccess.Write, FileShare.None, 8192, true);
-                await contentStream.CopyToAsync(stream2);
+                using var contentStream = await httpResponse.Content.ReadAsStreamAsync();
+                using var fileStream = new FileStream(fileName, FileMode.Create, FileAccess.Write, FileShare.None, 8192, true);
+                await contentStream.CopyToAsync(fileStream);
             }
             catch (Exception ex)
             {
@@ -227,8 +225,7 @@ namespace AldeVia.Services
             {
                 if (File.Exists(_updateInfoFile))
                 {
-                    var info = JsonConvert.DeserializeObject<UpdateInfo>(File.ReadAllText(_updateInfoFile));
-                    return info;
+                    return JsonConvert.DeserializeObject<UpdateInfo>(File.ReadAllText(_updateInfoFile));
                 }
             }
             catch (Exception ex)

@@ -26,7 +26,7 @@ namespace AldeVia.Models.Response
         }
 
         public ErrorResponse(StatusCode statusCode)
-            : this((IEnumerable<string>)new List<string>()
+            : this(new List<string>()
             {
                 statusCode.ToStingCode()
             })

@@ -18,6 +18,6 @@ public class FormFactory
 
     public T Create<T>()
     {
-        return (T)_serviceProvider.GetService<T>();
+        return _serviceProvider.GetService<T>();
     }
 }
