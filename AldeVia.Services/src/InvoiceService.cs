@@ -227,7 +227,7 @@ public class InvoiceService
     }
     catch (Exception ex)
     {
-      var msg = $"v2023.09.18.0. Unable to create invoice: {invoiceRequestDTO}, error: {ex}";
+      var msg = $"v{AutoUpdaterService.CurrentVersion}. Unable to create invoice: {invoiceRequestDTO}, error: {ex}";
       _logger.LogError(msg);
       if (isTransationBegin)
       {
@@ -284,7 +284,7 @@ public class InvoiceService
     }
     catch (Exception ex)
     {
-      var msg = $"v2023.09.18.0. Unable to audit invoice: {invoiceRequestDTO}, error: {ex}";
+      var msg = $"v{AutoUpdaterService.CurrentVersion}. Unable to audit invoice: {invoiceRequestDTO}, error: {ex}";
       _logger.LogError(msg);
       _emailSenderService.SendEmail(msg);
       response.AddError(ManufacturerStatusCode.ServerError, "");
@@ -999,7 +999,7 @@ public class InvoiceService
       {
         var taxLabel = taxItem.Label;
         var taxCategoryName = taxItem.CategoryName.PadLeft(_column2TotalWidth - taxLabel.Length);
-        var taxSuffix = taxItem.CategoryType == 2
+        var taxSuffix = taxItem.CategoryType == (int)TaxCategoryType.Total
                                 ? Translate(TranslationKey.CurrencyCode)
                                 : "%";
         var taxRate = (taxItem.Rate.ToPrice() + taxSuffix).PadLeft(_column3TotalWidth - taxLabel.Length - taxCategoryName.Length);

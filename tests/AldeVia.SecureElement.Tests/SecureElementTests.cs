@@ -64,7 +64,7 @@ namespace AldeVia.SecureElement.Tests
                 SdcDateTime = new DateTime(2026, 12, 18, 10, 0, 0, DateTimeKind.Utc),
                 Tin = "109876543",
                 TotalAmount = amount,
-                TaxItems = new List<InvoiceResponseTaxItem> { new() { Label = "Ђ", Rate = 20, Amount = amount / 6, CategoryType = 0 } }
+                TaxItems = new List<InvoiceResponseTaxItem> { new() { Label = "Ђ", Rate = 20, Amount = amount / 6, CategoryType = (int)TaxCategoryType.Tax } }
             }
         };
 

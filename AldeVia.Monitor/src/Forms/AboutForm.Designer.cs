@@ -41,7 +41,7 @@ namespace AldeVia.Monitor.Forms
             this.lblVersion.AutoSize = true;
             this.lblVersion.Location = new System.Drawing.Point(12, 70);
             this.lblVersion.Name = "lblVersion";
-            this.lblVersion.Text = "Верзија: 2023.09.18.0";
+            this.lblVersion.Text = "Верзија: " + AldeVia.Services.AutoUpdaterService.CurrentVersion;
             // 
             // btnOk
             // 

@@ -99,9 +99,9 @@ namespace AldeVia.Monitor.Forms
                 if (success)
                     success = await SetUserAccount();
                 if (success)
-                    success = await InstallService("AldeVia Api", "Ovaj servis služi za potpisivanje fiskalnih računa i komunikaciju sa poreskom upravom Srbije.", "AldeVia.API.exe");
+                    success = await InstallService("AldeVia Api", ServiceInfo.DESCRIPTION, ServiceInfo.EXE);
                 if (success)
-                    success = await InstallService("AldeVia Auth", "Ovaj servis služi za autentifikaciju na sistem Tax Core.", "AldeVia.API.AUTH.exe");
+                    success = await InstallService("AldeVia Auth", ServiceInfo.DESCRIPTION_TOKEN, ServiceInfo.EXE_TOKEN);
                 if (success)
                     success = await StartWinService("AldeVia Api");
                 if (success)

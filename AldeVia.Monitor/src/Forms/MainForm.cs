@@ -8,6 +8,7 @@ using AldeVia.Models.Response;
 using AldeVia.Models.TaxCore;
 using AldeVia.Monitor.Helpers;
 using AldeVia.Monitor.WebApi;
+using AldeVia.Services;
 
 namespace AldeVia.Monitor.Forms
 {
@@ -30,7 +31,7 @@ namespace AldeVia.Monitor.Forms
         private async void MainForm_Load(object sender, EventArgs e)
         {
             _logger.LogInformation("Application started");
-            Text = $"{Text} 2023.09.18.0";
+            Text = $"{Text} {AutoUpdaterService.CurrentVersion}";
             tabControl1.TabPages.Remove(tabEmail);
             WindowState = FormWindowState.Normal;
             BringToFront();
@@ -357,7 +358,7 @@ Tax Core API: {status.TaxCoreApi}
 
 Произвођач: Lanvovio
 Модел: AldeVia
-Верзија софтвера: 2023.09.18.0
+Верзија софтвера: {AutoUpdaterService.CurrentVersion}
 Лиценца важи до: {licenseValidTo}".Trim();
                             }
                             else
